@@ -1,0 +1,4 @@
+/// <summary>
+/// Attack kinds; ranged units list the rangedDmg stat instead.
+/// </summary>
+public enum AttackTypes{melee, ranged}

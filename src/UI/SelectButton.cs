@@ -1,0 +1,154 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI
+{
+    /// <summary>
+    /// One entry in a selection menu for an item or a boost; the object is unlocked when its level
+    /// is above zero, and boosts are always unlocked.
+    /// </summary>
+    public class SelectButton : MonoBehaviour
+    {
+        public Toggle toggle;
+        public Image buttonFrame;
+        public Sprite iconFrame;
+        public Sprite selectedFrame;
+        public Image icon;
+        public Image lockIcon;
+        public Text title;
+        public Text cornerText;
+
+        /// <summary>
+        /// Kind and type come from Init and pick the icon and name; a later Init overwrites them.
+        /// </summary>
+        protected ObjectKinds objectKind { get; private set; }
+        public int objectType { get; private set; }
+        protected int level { get; private set; }
+
+        public bool selectable { get; private set; }
+
+        public void Init(ObjectKinds kind, int type)
+        {
+            objectKind = kind;
+            objectType = type;
+
+            if (kind == ObjectKinds.boost)
+            {
+                selectable = true;
+
+                // Only these boost types show the corner text.
+                if (type == 14 || type == 10 || type == 2)
+                    cornerText.enabled = true;
+                else
+                    cornerText.enabled = false;
+            }
+            else
+            {
+                // Items are unlocked only with a saved level above zero; locked ones show "???"
+                // and a lock icon.
+                level = DataManager.GetLevel(objectKind, objectType);
+
+                if (level > 0)
+                    selectable = true;
+
+                if (title != null)
+                {
+                    if (selectable)
+                        title.SetText(Helper.GetNameFromEnum(kind, type), true);
+                    else
+                        title.text = "???";
+                }
+            }
+
+            PrepareToggle();
+        }
+
+        private void PrepareToggle()
+        {
+            if (selectable)
+            {
+                if (icon != null)
+                    icon.sprite = Icons.GetIcon(objectKind, objectType);
+
+                if (lockIcon != null)
+                    lockIcon.enabled = false;
+
+                if (toggle != null)
+                {
+                    // A listener is added on every Init, so calling Init again on one button makes
+                    // each click run SelectToggle more than once.
+                    toggle.onValueChanged.AddListener(SelectToggle);
+                    toggle.interactable = true;
+                }
+            }
+            else
+            {
+                if (lockIcon != null)
+                    lockIcon.enabled = true;
+
+                if (toggle != null)
+                    toggle.interactable = false;
+            }
+        }
+
+        private void SelectToggle(bool isOn)
+        {
+            // Clicks are ignored while input is blocked, but the toggle's own isOn has already
+            // changed, so the toggle and frame can disagree.
+            if (!InputManager.clickAllowed)
+                return;
+
+            Toggle(isOn);
+            AudioManager.PlayCollection(1, AudioKinds.general);
+        }
+
+        /// <summary>
+        /// Sets the toggle, frame and menu selection together. Setting isOn here fires
+        /// onValueChanged again, so SelectMenu may hear about the same change twice.
+        /// </summary>
+        public void Toggle(bool isOn)
+        {
+            if (isOn)
+            {
+                if (toggle != null)
+                    toggle.isOn = true;
+                SelectedFrame(isOn);
+
+                if (SelectMenu.instance != null)
+                    SelectMenu.instance.Select(objectKind, objectType);
+            }
+            else
+            {
+                if (toggle != null)
+                    toggle.isOn = false;
+                SelectedFrame(isOn);
+
+                if (SelectMenu.instance != null)
+                    SelectMenu.instance.UnSelect(objectKind, objectType);
+            }
+        }
+
+        public void SelectedFrame(bool isOn)
+        {
+            if (isOn)
+                buttonFrame.sprite = selectedFrame;
+            else
+                buttonFrame.sprite = iconFrame;
+        }
+
+        /// <summary>
+        /// A selected button stays clickable so it can be deselected; locked buttons stay disabled
+        /// whatever state is passed.
+        /// </summary>
+        public void AllowSelect(bool state)
+        {
+            if (toggle == null)
+                return;
+
+            if (!toggle.isOn && selectable)
+                toggle.interactable = state;
+            else if (toggle.isOn)
+                toggle.interactable = true;
+        }
+    }
+}
