@@ -322,7 +322,7 @@ public class AudioManager : MonoBehaviour
                     }
                 }
 
-                if (music.fadeIn == AudioLibrary.MusicCollection.FadeOptions.never || (music.fadeIn == AudioLibrary.MusicCollection.FadeOptions.game && !fade))
+                if (music.fadeIn == AudioLibrary.MusicCollection.FadeOptions.never || (music.fadeIn == AudioLibrary.MusicCollection.FadeOptions.codeDefault && !fade))
                 {
                     music.audioSource.volume = 1 + music.AdjustVolume;
                     music.audioSource.Play();
@@ -417,7 +417,7 @@ public class AudioManager : MonoBehaviour
             if (music.audioSource != null && music.audioSource.isPlaying)
             {
                 // A muted track is stopped at once, since a fade on it would not be heard.
-                if (music.audioSource.mute || music.fadeOut == AudioLibrary.MusicCollection.FadeOptions.never || (music.fadeOut == AudioLibrary.MusicCollection.FadeOptions.game && !fade))
+                if (music.audioSource.mute || music.fadeOut == AudioLibrary.MusicCollection.FadeOptions.never || (music.fadeOut == AudioLibrary.MusicCollection.FadeOptions.codeDefault && !fade))
                 {
                     music.audioSource.Stop();
                 }

@@ -60,9 +60,9 @@ public static class DataManager
 
 		if(lv >= 0)
 		{
-			// The player and the miner never report below level 1; every other kind can be 0,
+			// The player and the farmer never report below level 1; every other kind can be 0,
 			// meaning still locked.
-			if(kind == ObjectKinds.player || (kind == ObjectKinds.unit && type == (int)UnitTypes.miner))
+			if(kind == ObjectKinds.player || (kind == ObjectKinds.unit && type == (int)UnitTypes.farmer))
 			{
 				return Mathf.Clamp(lv, 1, Settings.maxUpgradeLevel);
 			}
@@ -486,7 +486,7 @@ public static class DataManager
 			SetCollectableAmount(collectable.Key, AmountTypes.collected, collectable.Value, true);
 		}
 
-		if(GameManager.playData.levelType == LevelTypes.main)
+		if(GameManager.playData.levelType == LevelTypes.normal)
 		{	
 			lastLevelResult = GameManager.playData.levelResult;
 			
@@ -572,7 +572,7 @@ public static class DataManager
 		
 		foreach(KeyValuePair<UnitTypes, GameData.NpcData> unit in GameData.units)
 		{
-			if(unit.Key != UnitTypes.miner)
+			if(unit.Key != UnitTypes.farmer)
 			{
 				if(unit.Value.unlockLevel == lv)
 				{
@@ -843,11 +843,11 @@ public static class DataManager
 				{
 					data.units.Add(new SaveData.Unit((UnitTypes)unitType));
 					
-					if(unitType == (int)UnitTypes.miner)
+					if(unitType == (int)UnitTypes.farmer)
 					{
-						// Writes through the static saveData instead of data, so the miner starts
+						// Writes through the static saveData instead of data, so the farmer starts
 						// at level 1 only when data is saveData.
-						SetLevel(ObjectKinds.unit, (int)UnitTypes.miner, 1, true);
+						SetLevel(ObjectKinds.unit, (int)UnitTypes.farmer, 1, true);
 					}
 				}
 			}

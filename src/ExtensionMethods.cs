@@ -3,7 +3,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.Icons;
+using static UI.Icons;
 
 /// <summary>
 /// Used to add functionality to Extended Classes.
@@ -988,11 +988,11 @@ public static class ExtensionMethods
             return true;
         }
 
-        // Preview, unit, tower and skill are all treated as one side. Any other kind matches only
+        // Player, unit, tower and skill are all treated as one side. Any other kind matches only
         // an identical kind.
-        if(kind1 == ObjectKinds.preview || kind1 == ObjectKinds.unit || kind1 == ObjectKinds.tower || kind1 == ObjectKinds.skill)
+        if(kind1 == ObjectKinds.player || kind1 == ObjectKinds.unit || kind1 == ObjectKinds.tower || kind1 == ObjectKinds.skill)
         {
-            if(kind2 == ObjectKinds.preview || kind2 == ObjectKinds.unit || kind2 == ObjectKinds.tower || kind2 == ObjectKinds.skill)
+            if(kind2 == ObjectKinds.player || kind2 == ObjectKinds.unit || kind2 == ObjectKinds.tower || kind2 == ObjectKinds.skill)
             {
                 return true;
             }

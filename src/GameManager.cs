@@ -319,7 +319,7 @@ public class GameManager : MonoBehaviour {
                 }
 
                 //Dont trigger collectable if ready marker is full
-                if (collectableActive[i].objectType == CollectableTypes.ready && UI.EnergyButton.IsFull()){
+                if (collectableActive[i].objectType == CollectableTypes.gold && UI.EnergyButton.IsFull()){
                     continue;
                 }
                 //Collect if x pos is in range
@@ -361,7 +361,7 @@ public class GameManager : MonoBehaviour {
             if(playerBaseGateEffect != null) {
                 playerBaseGateEffect.Play("Start");
             }
-            AudioManager.PlayCollection(AudioCollectionTypes.gateopen, playerBaseGate.transform.position);
+            AudioManager.PlayCollection((int)AudioTypes.castleGate, playerBaseGate.transform.position);
         }
 
         yield return new WaitForSeconds(0.3f); 

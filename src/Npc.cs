@@ -206,7 +206,7 @@ public class Npc : MonoBehaviour {
 							}
 							break;
 						case ObjectKinds.tower:
-							if(objectType == (int) TowerTypes.mageTower || objectType == (int) TowerTypes.healTower){
+							if(objectType == (int) TowerTypes.strength || objectType == (int) TowerTypes.heal){
 								targetNpc = CheckForTarget(new List<ObjectKinds>{ ObjectKinds.player, ObjectKinds.unit}, true);
 							} else {
 								targetNpc = CheckForTarget(ObjectKinds.enemy, true);
@@ -600,7 +600,7 @@ public class Npc : MonoBehaviour {
 				} else {
 					targetNpc.TakeDamage(this);
 				}
-				if(objectKind == ObjectKinds.enemy && objectType == (int) EnemyTypes.haeresem2 && enemyController != null){
+				if(objectKind == ObjectKinds.enemy && objectType == (int) EnemyTypes.creeper && enemyController != null){
 					enemyController.CreeperExplosion();
 				}
 			} else {

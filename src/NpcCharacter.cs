@@ -335,7 +335,7 @@ public class NpcCharacter : MonoBehaviour
                         // events are checked again each time.
                         PrefabManager.modifiedClips.Add(tmpAnim);
                     }
-                    else if (Settings.isEditor && npcParent.objectKind != ObjectKinds.citizen)
+                    else if (Settings.isEditor && npcParent.objectKind != ObjectKinds.player)
                         Helper.LogWarning("Missing Animation event for " + tmpAnim.name
                                           + " on " + npcParent.objectKind + " Enum ID: " + npcParent.objectType);
                 }
@@ -475,8 +475,8 @@ public class NpcCharacter : MonoBehaviour
         
     public void Scale(float scaleFactor = 1f)
     {
-        // Citizens ignore scaling while the player's grow effect is active.
-        if (npcParent.objectKind == ObjectKinds.citizen && Player.GrowActive())
+        // The player ignores scaling while the player's grow effect is active.
+        if (npcParent.objectKind == ObjectKinds.player && Player.GrowActive())
             return;
 
         // Starting a new scale stops the running one so two animations do not fight over the

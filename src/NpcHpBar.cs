@@ -25,12 +25,12 @@ public class NpcHpBar : MonoBehaviour
     private ObjectKinds parentKind { get; set; }
 
     /// <summary>
-    /// Citizens share the player's screen bar, while other kinds get a bar spawned 0.3 units above
+    /// The player uses the screen's bar, while other kinds get a bar spawned 0.3 units above
     /// their collider.
     /// </summary>
     public static NpcHpBar Create(Npc npcParent)
     {
-        if (npcParent.objectKind == ObjectKinds.citizen)
+        if (npcParent.objectKind == ObjectKinds.player)
         {
             playerBar = UI.PlayerHpBar.instance;
             instance = npcParent.gameObject.AddComponent<NpcHpBar>();
@@ -53,7 +53,7 @@ public class NpcHpBar : MonoBehaviour
             npc = npcParent;
 
         hpPercent = 100f;
-        if (parentKind != ObjectKinds.citizen)
+        if (parentKind != ObjectKinds.player)
         {
             thisTransform = transform;
 
@@ -178,7 +178,7 @@ public class NpcHpBar : MonoBehaviour
         hpPercent = hp / maxHp;
         if (hpPercent > 0)
         {
-            if (parentKind == ObjectKinds.citizen)
+            if (parentKind == ObjectKinds.player)
             {
                 playerBar.UpdateBars(hpPercent);
             }
@@ -239,8 +239,8 @@ public class NpcHpBar : MonoBehaviour
 
     public void HideBar()
     {
-        // A citizen's shared screen bar hides only at zero health or less.
-        if (parentKind == ObjectKinds.citizen && hpPercent <= 0)
+        // The player's screen bar hides only at zero health or less.
+        if (parentKind == ObjectKinds.player && hpPercent <= 0)
         {
             playerBar.HideBar();
             return;

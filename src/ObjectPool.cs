@@ -25,7 +25,7 @@ public class ObjectPool : MonoBehaviour
 	private static Dictionary<ObjectKinds, List<int>> noPrefab =
 		new Dictionary<ObjectKinds, List<int>>
 		{
-			{ ObjectKinds.skill, new List<int>() { (int)SkillTypes.summonTower, (int)SkillTypes.magicBarrier, (int)SkillTypes.frozen } },
+			{ ObjectKinds.skill, new List<int>() { (int)SkillTypes.spreadFire, (int)SkillTypes.feelThePower, (int)SkillTypes.invulnerable } },
 		};
 
 	void Awake()

@@ -40,7 +40,7 @@ public class Player : Npc
 
         // Set Properties
         objectKind = ObjectKinds.player;
-        objectType = (int) PlayerTypes.playerOne;
+        objectType = (int) UnitTypes.player;
         moveDirection = Vector2.right;
 
         // Main Init
@@ -93,7 +93,7 @@ public class Player : Npc
         // Projectile -> e.g. Arrows
         ObjectPool.PrepareObject(ObjectKinds.projectile, (int) baseStats.projectileType, 4);
 
-        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) DamageEffectTypes.hit, 2);
+        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) EffectTypes.ranged, 2);
 
         // Damage Effect -> e.g. Damage on hit
         ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) baseStats.attackData.damageEffectType, 2);
@@ -120,7 +120,7 @@ public class Player : Npc
                 {
                     case SkillTypes.spreadFire:
                         ObjectPool.PrepareObject(ObjectKinds.projectile, (int) ProjectileTypes.playerBoltGlow, Settings.spreadFireBoltAmount);
-                        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) DamageEffectTypes.hit, Settings.spreadFireBoltAmount);
+                        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) EffectTypes.ranged, Settings.spreadFireBoltAmount);
 
                         // Anim Event
                         if (character.animationEvents != null)
@@ -132,13 +132,13 @@ public class Player : Npc
                         break;
 
                     case SkillTypes.forceOfWrath:
-                        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) DamageEffectTypes.concentratedImpact, 10);
+                        ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int) skillsData[SkillTypes.forceOfWrath].attackData.damageEffectType, 10);
                         break;
 
                     case SkillTypes.invulnerable:
                         // Shield effects are pooled ahead of time because the skill shields every
                         // unit at once.
-                        ObjectPool.PrepareObject(ObjectKinds.afflictionEffect, (int) AfflictionEffectTypes.shield, 50);
+                        ObjectPool.PrepareObject(ObjectKinds.afflictionEffect, (int) EffectTypes.invulnerable, 50);
                         break;
                 }
             }
@@ -832,7 +832,7 @@ public class Player : Npc
         }
 
         // If the cast fails or nothing is loaded, instance stays null and the method returns null.
-        instance = (Player) Helper.InstantiateFromResource(Settings.playerStartPos, ObjectKinds.player, (int) PlayerTypes.playerOne);
+        instance = (Player) Helper.InstantiateFromResource(Settings.playerStartPos, ObjectKinds.player, (int) UnitTypes.player);
         if (instance != null)
         {
             // Init

@@ -91,10 +91,10 @@ public class PlayerBase : MonoBehaviour
 		// Any surviving hit resets the fight check; the hit that reaches zero ends the level in
 		// defeat instead.
 		if(hp > 0f){
-			AudioManager.PlayCollection((int)AudioSamples.damageCastle, GetPos(), AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.castleDamage, GetPos(), AudioKinds.general);
 			GameManager.FightCheckReset();
 		}else{
-			AudioManager.PlayCollection((int)AudioSamples.deathCastle, GetPos(), AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.castleDestroyed, GetPos(), AudioKinds.general);
 			GameManager.GameOver(LevelResults.defeat);
 		}
 	}
@@ -115,7 +115,7 @@ public class PlayerBase : MonoBehaviour
 		
 		DamageEffect damageEffect;
 		if((damageEffect = ObjectPool.SpawnDamageEffect(type, attackerMoveDirection, Settings.DamageEffectSpawnPos(type, thisCollider, attackerMoveDirection, attackerPos))) != null){
-			damageEffect.Show();
+			damageEffect.Show(0);
 		}
 	}
 
@@ -123,7 +123,7 @@ public class PlayerBase : MonoBehaviour
 		GameObject inv;
 		if((inv = (GameObject)Helper.InstantiateFromResource(Settings.scenePosition, "AfflictionEffect/Invulnerable/Castle", null)) != null){
 			if((invulAffliction = inv.AddComponent<AfflictionEffect>()) != null){
-				invulAffliction.Init((int)AfflictionKinds.castle);
+				invulAffliction.Init((int)EffectTypes.invulnerable);
 			}
 		}
 	}
@@ -132,7 +132,7 @@ public class PlayerBase : MonoBehaviour
 		
 		invulnerable = true;
 		if(instance.invulAffliction != null){
-			instance.invulAffliction.Show((int)AfflictionKinds.castleLoop);	
+			instance.invulAffliction.Show(0);	
 		}
 		// Invoke restarts nothing: a second call before the first ends schedules another end, and
 		// the earlier one will clear invulnerability sooner.

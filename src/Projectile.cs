@@ -222,7 +222,7 @@ public class Projectile : MonoBehaviour
 		PlayParticles();
 		
 		movable = true;
-		Helper.SetLayer(thisTransform, (int)LayerTypes.bullet);
+		Helper.SetLayer(thisTransform, (int)Layers.def);
 	}
 	private void SetMagicColor(){
 		if(npc == null) return;
@@ -522,7 +522,7 @@ public class Projectile : MonoBehaviour
 	public void Remove(){
 		StopParticles();
 		
-		Helper.SetLayer(thisTransform, (int)LayerTypes.bulletDisabled);
+		Helper.SetLayer(thisTransform, (int)Layers.hidden);
 		ObjectPool.RemoveObject(ObjectKinds.projectile, (int)objectType, thisTransform);
 	}
 }

@@ -24,12 +24,12 @@ public static class Settings {
         (int)UnitTypes.golem } ;
     public static readonly  bool   forceTower               = false; 
     public static readonly  List<int> forceTowerSelected    = new List<int> {
-        (int)TowerTypes.fortress,
-        (int)TowerTypes.ballista} ;
+        (int)TowerTypes.fire,
+        (int)TowerTypes.frost} ;
     public static readonly  bool   forceSkill               = false; 
     public static readonly  List<int> forceSkillSelected    = new List<int> {
         (int)SkillTypes.callOfTheKnights,
-        (int)SkillTypes.reinforcements } ;
+        (int)SkillTypes.meteorStrike } ;
     public static readonly  bool   forceBoost               = false; 
     public static readonly  bool   unlimitedBoost           = false; 
     public static readonly  List<int> forceBoostSelected    = new List<int> {
@@ -278,23 +278,8 @@ public static class Settings {
                 break;
             case ObjectKinds.tower: 
                 switch(type) {
-                    case (int)TowerTypes.ancientBallista: 
-                        result = new Vector2(2.5f, 2.7f);
-                        break;
-                    case (int)TowerTypes.archerTower: 
-                        result = new Vector2(1.8f, 2.3f);
-                        break;
-                    case (int)TowerTypes.ballista: 
-                        result = new Vector2(1.8f, 2.3f);
-                        break;
-                    case (int)TowerTypes.catapultTower: 
-                        result = new Vector2(0.7f, 4.2f);
-                        break;
-                    case (int)TowerTypes.flameTurret: 
+                    case (int)TowerTypes.fire: 
                         result = new Vector2(2.45f, 1.65f);
-                        break;
-                    case (int)TowerTypes.fortress: 
-                        result = new Vector2(2f, 1.25f);
                         break;
                     default: 
                         result = new Vector2(2f, 2.5f);
@@ -306,9 +291,8 @@ public static class Settings {
                     case (int)EnemyTypes.husk: 
                         result = new Vector2(-1f, -0.21f);
                         break;
-                    case (int)EnemyTypes.nativeBow: 
-                    case (int)EnemyTypes.pigmanBow: 
-                    case (int)EnemyTypes.undeadArcher: 
+                    case (int)EnemyTypes.nativeArcher: 
+                    case (int)EnemyTypes.pigmanArcher: 
                         result = new Vector2(-0.74f, 0.6f);
                         break;
                     case (int)EnemyTypes.pirate: 
@@ -329,16 +313,12 @@ public static class Settings {
                     case (int)EnemyTypes.skeletonKnight: 
                         result = new Vector2(-1.2f, 0.8f);
                         break;
-                    case (int)EnemyTypes.skeletonKnightKing: 
+                    case (int)EnemyTypes.skeletonKing: 
                         result = new Vector2(-1.4f, 1.1f);
-                        break;
-                    case (int)EnemyTypes.longbowman: 
-                        result = new Vector2(-1.6f, 1.15f);
                         break;
                     case (int)EnemyTypes.crab: 
                     case (int)EnemyTypes.crabLeader: 
                     case (int)EnemyTypes.pharaoh: 
-                    case (int)EnemyTypes.pigmanCrossbow: 
                     case (int)EnemyTypes.scorpion: 
                     case (int)EnemyTypes.scorpionLeader: 
                     case (int)EnemyTypes.skeletonArcher: 

@@ -101,7 +101,7 @@ namespace UI
 
                 foreach (int u in allUnits)
                 {
-                    if (u != (int)UnitTypes.none && DataManager.GetLevel(ObjectKinds.unit, u) > 0)
+                    if (u != (int)UnitTypes.player && DataManager.GetLevel(ObjectKinds.unit, u) > 0)
                         unitPool.Add(u);
                 }
                 // Four random units are picked from those the player has levelled above zero.

@@ -213,12 +213,12 @@ namespace UI {
       // Stop all sfx
       AudioManager.StopAllSfx ();
       // Change music to menu
-      AudioManager.StartMusic (MusicTypes.menu, loop: true);
+      AudioManager.StartMusic (MusicTypes.menu);
       // Resume game play if necessary
       PauseGamePlay (false);
       
       // Load game data
-      if (GameManager.playData.levelType == LevelTypes.onLevel) GameManager.PlayLevel (GameManager.playData.level);
+      if (GameManager.playData.levelType == LevelTypes.normal) GameManager.PlayLevel (GameManager.playData.level);
       else GameManager.PlayEndlessLevel (GameManager.playData.mapType);
     }
 
@@ -228,7 +228,7 @@ namespace UI {
       // Stop all sfx
       AudioManager.StopAllSfx ();
       // Change music to menu
-      AudioManager.StartMusic (MusicTypes.menu, loop: true);
+      AudioManager.StartMusic (MusicTypes.menu);
       // Resume game play if necessary
       PauseGamePlay (false);
       

@@ -58,17 +58,17 @@ namespace UI {
           case (int) SkillTypes.meteorStrike:
             Player.instance.MeteorStrike ();
           break;
-          case (int) SkillTypes.powerUp:
+          case (int) SkillTypes.feelThePower:
             // 1.25 is the power multiplier handed to the player.
             Player.instance.FeelThePower (1.25f);
           break;
           case (int) SkillTypes.blackHole:
             Player.instance.BlackHole ();
           break;
-          case (int) SkillTypes.reinforcement:
+          case (int) SkillTypes.callOfTheKnights:
             Player.instance.CallOfTheKnights ();
           break;
-          case (int) SkillTypes.invunerable:
+          case (int) SkillTypes.invulnerable:
             Player.instance.Invulnerable ();
           break;
         }
