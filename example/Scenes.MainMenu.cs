@@ -1,0 +1,75 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>
+    /// The main menu: Play and info buttons, the settings and info windows.
+    /// </summary>
+    static void BuildMainMenu() {
+        Canvas canvas = Canvas("Canvas");
+
+        UI.MainMenu menu = Add<UI.MainMenu>("MainMenu", canvas.transform);
+        menu.canvas = canvas;
+        menu.canvasScaler = canvas.GetComponent<CanvasScaler>();
+        menu.canvasMenu = menu.transform;
+        menu.playButton = Button("PlayButton", menu.transform);
+        menu.playButtonText = Label("Text", menu.playButton.transform);
+        menu.infoButton = Button("InfoButton", menu.transform);
+
+        UI.Main main = Add<UI.Main>("Main", canvas.transform);
+        main.canvas = canvas;
+        main.canvasScaler = menu.canvasScaler;
+        main.settingsButton = Button("SettingsButton", main.transform);
+
+        SettingsWindow(canvas.transform);
+
+        UI.InfoWindow info = Window<UI.InfoWindow>("InfoWindow", canvas.transform);
+        info.supportButton = Button("SupportButton", info.transform);
+        info.supportButtonText = Label("Text", info.supportButton.transform);
+        info.privacyButton = Button("PrivacyButton", info.transform);
+        info.privacyButtonText = Label("Text", info.privacyButton.transform);
+    }
+
+    /// <summary>
+    /// The settings window of the main menu, and the pause window of a level: music, sound and
+    /// language toggles; save and cancel; continue, retry and home.
+    /// </summary>
+    static UI.SettingsWindow SettingsWindow(Transform parent) {
+        UI.SettingsWindow settings = Window<UI.SettingsWindow>("SettingsWindow", parent);
+        Transform t = settings.transform;
+        settings.musicToggle = Add<Toggle>("MusicToggle", t);
+        settings.musicOn = Object("MusicOn", settings.musicToggle.transform).transform;
+        settings.musicOff = Object("MusicOff", settings.musicToggle.transform).transform;
+        settings.musicText = Label("MusicText", t);
+        settings.musicOnText = Label("Text", settings.musicOn);
+        settings.musicOffText = Label("Text", settings.musicOff);
+        settings.sfxToggle = Add<Toggle>("SfxToggle", t);
+        settings.sfxOn = Object("SfxOn", settings.sfxToggle.transform).transform;
+        settings.sfxOff = Object("SfxOff", settings.sfxToggle.transform).transform;
+        settings.sfxText = Label("SfxText", t);
+        settings.sfxOnText = Label("Text", settings.sfxOn);
+        settings.sfxOffText = Label("Text", settings.sfxOff);
+        settings.langToggle = Add<Toggle>("LangToggle", t);
+        settings.langText = Label("LangText", t);
+        settings.langEnText = Label("English", settings.langToggle.transform);
+        settings.langDeText = Label("German", settings.langToggle.transform);
+        settings.cancelButton = Button("CancelButton", t);
+        settings.cancelText = Label("Text", settings.cancelButton.transform);
+        settings.saveButton = Button("SaveButton", t);
+        settings.saveText = Label("Text", settings.saveButton.transform);
+        settings.retryButton = Button("RetryButton", t);
+        settings.retryText = Label("Text", settings.retryButton.transform);
+        settings.homeButton = Button("HomeButton", t);
+        settings.homeText = Label("Text", settings.homeButton.transform);
+        settings.continueButton = Button("ContinueButton", t);
+        settings.continueText = Label("Text", settings.continueButton.transform);
+        return settings;
+    }
+
+    static void BuildMapMenu() {
+    }
+
+    static void BuildLevel() {
+    }
+}
