@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,8 +28,9 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The audio library prefab: one music collection a music type, one general collection a
-    /// named sound; the clips are blank placeholders.
+    /// The audio library prefab: a music collection for each music type and a sound collection
+    /// for each general sound, skill, damage effect, default npc sound and map ambience, each with
+    /// one blank placeholder clip; a value named none holds no clip.
     /// </summary>
     static AudioLibrary AudioLibrary() {
         AudioLibrary library = Prefab<AudioLibrary>("AudioLibrary");
@@ -40,14 +42,25 @@ public static partial class Scenes
                 audioFile = Clip("Audio/Music/" + music[i])
             };
         }
-        AudioTypes[] sounds = Helper.GetEnumValues<AudioTypes>();
-        library.generalCollections = new AudioLibrary.GeneralCollection[sounds.Length];
-        for (int i = 0; i < sounds.Length; i++) {
-            library.generalCollections[i] = new AudioLibrary.GeneralCollection {
-                audioType = sounds[i],
-                soundClips = new[] { new AudioLibrary.SoundClip { audioFile = Clip("Audio/General/" + sounds[i]) } }
+        library.generalCollections = Sounds<AudioLibrary.GeneralCollection, AudioTypes>();
+        library.skillCollections = Sounds<AudioLibrary.SkillCollection, SkillTypes>();
+        library.damageEffectCollections = Sounds<AudioLibrary.EffectCollection, EffectTypes>();
+        library.npcDefaultCollections = Sounds<AudioLibrary.NpcDefaultCollection, NpcDefaultAudioTypes>();
+        library.ambientCollections = Sounds<AudioLibrary.AmbientCollection, MapTypes>();
+        return library;
+    }
+
+    static T[] Sounds<T, TType>() where T : AudioLibrary.SfxCollection, new() where TType : Enum {
+        TType[] types = (TType[])Enum.GetValues(typeof(TType));
+        T[] collections = new T[types.Length];
+        for (int i = 0; i < types.Length; i++) {
+            string name = types[i].ToString();
+            collections[i] = new T {
+                type = Convert.ToInt32(types[i]),
+                soundClips = name == "none" ? new AudioLibrary.SoundClip[0]
+                    : new[] { new AudioLibrary.SoundClip { audioFile = Clip("Audio/" + typeof(TType).Name + "/" + name) } }
             };
         }
-        return library;
+        return collections;
     }
 }
