@@ -67,9 +67,6 @@ public static partial class Scenes
         return settings;
     }
 
-    static void BuildMapMenu() {
-    }
-
     static void BuildLevel() {
     }
 }
