@@ -843,11 +843,11 @@ public static class DataManager
 				{
 					data.units.Add(new SaveData.Unit((UnitTypes)unitType));
 					
-					if(unitType == (int)UnitTypes.farmer)
+					if(unitType == (int)UnitTypes.farmer || unitType == (int)UnitTypes.player)
 					{
-						// Writes through the static saveData instead of data, so the farmer starts
-						// at level 1 only when data is saveData.
-						SetLevel(ObjectKinds.unit, (int)UnitTypes.farmer, 1, true);
+						// Writes through the static saveData instead of data, so the farmer and the
+						// player start at level 1 only when data is saveData.
+						SetLevel(ObjectKinds.unit, unitType, 1, true);
 					}
 				}
 			}
