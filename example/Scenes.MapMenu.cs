@@ -19,7 +19,6 @@ public static partial class Scenes
         UI.Map map = Add<UI.Map>("Map", menu.mapContent);
         map.levelButtonPrefab = LevelButton();
         Object("levelButtons", menu.mapContent);
-        menu.backButton = Button("BackButton", m);
         menu.endlessWindowButton = Button("EndlessButton", m);
         menu.upgradeWindowButton = Button("UpgradeButton", m);
         menu.upgradeWindowButtonCanvasGroup = menu.upgradeWindowButton.gameObject.AddComponent<CanvasGroup>();
@@ -37,6 +36,7 @@ public static partial class Scenes
         UI.InfoWindow info = Window<UI.InfoWindow>("InfoWindow", c);
         info.supportButton = Button("SupportButton", info.transform);
         info.privacyButton = Button("PrivacyButton", info.transform);
+        // The map's info button opens the window through a listener the scene file holds.
         Button("InfoButton", m).onClick.AddListener(info.OpenWindow);
 
         UI.BossWindow boss = Window<UI.BossWindow>("BossWindow", c);
@@ -49,7 +49,6 @@ public static partial class Scenes
 
         UI.FullVersionWindow full = Window<UI.FullVersionWindow>("FullVersionWindow", c);
         full.buyFullVersion = Button("BuyButton", full.transform);
-        full.fullVersionButtonText = Label("Text", full.buyFullVersion.transform);
 
         UI.BossSlainWindow slain = Window<UI.BossSlainWindow>("BossSlainWindow", c);
         slain.worldUnlockedText = Label("WorldUnlocked", slain.transform);
@@ -76,10 +75,8 @@ public static partial class Scenes
         UI.ShopWindow shop = Window<UI.ShopWindow>("ShopWindow", c);
         Transform s = shop.transform;
         shop.boostAmountText = Label("BoostAmount", s);
-        shop.boostSlider = Add<Slider>("BoostSlider", s);
         shop.getBoostButton = Button("GetBoostButton", s);
         shop.buyFullVersion = Button("BuyButton", s);
-        shop.fullVersionButtonText = Label("Text", shop.buyFullVersion.transform);
         shop.restoreButton = Button("RestoreButton", s);
 
         UI.EndlessWindow endless = Window<UI.EndlessWindow>("EndlessWindow", c);
