@@ -33,12 +33,6 @@ public static partial class Scenes
         main.settingsButton = Button("SettingsButton", main.transform);
         SettingsWindow(c);
 
-        UI.InfoWindow info = Window<UI.InfoWindow>("InfoWindow", c);
-        info.supportButton = Button("SupportButton", info.transform);
-        info.privacyButton = Button("PrivacyButton", info.transform);
-        // The map's info button opens the window through a listener the scene file holds.
-        Button("InfoButton", m).onClick.AddListener(info.OpenWindow);
-
         UI.BossWindow boss = Window<UI.BossWindow>("BossWindow", c);
         boss.unlockButton = Button("UnlockButton", boss.transform);
         boss.unlockButtonText = Label("Text", boss.unlockButton.transform);

@@ -56,4 +56,17 @@ public class BootTests
         Assert.Null(GameManager.playData);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void TheInfoWindowsButtonsOpenTheSupportAndPrivacyPages() {
+        Game.Boot();
+        UI.InfoWindow info = UI.InfoWindow.instance;
+
+        Assert.True(Host.Click(UI.MainMenu.instance.infoButton));
+        Assert.Equal(1f, info.window.alpha);
+        Assert.True(Host.Click(info.supportButton));
+        Assert.True(Host.Click(info.privacyButton));
+
+        Assert.Equal(new[] { Settings.urlSupport, Settings.urlPrivacy }, Application.openedURLs);
+    }
 }

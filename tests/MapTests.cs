@@ -147,21 +147,6 @@ public class MapTests
     }
 
     [Fact]
-    public void TheInfoWindowsButtonsOpenTheSupportAndPrivacyPages() {
-        Game.Boot();
-        Won(1);
-        OpenMap();
-        UI.InfoWindow info = Host.Find<UI.InfoWindow>();
-
-        Assert.True(Host.Click(Host.FindObject("InfoButton").transform.GetComponent<UnityEngine.UI.Button>()));
-        Assert.Equal(1f, info.window.alpha);
-        Assert.True(Host.Click(info.supportButton));
-        Assert.True(Host.Click(info.privacyButton));
-
-        Assert.Equal(new[] { Settings.urlSupport, Settings.urlPrivacy }, Application.openedURLs);
-    }
-
-    [Fact]
     public void AFirstBossVictoryShowsTheBossSlainWindow() {
         Game.Boot();
         Won(10);
