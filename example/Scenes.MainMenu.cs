@@ -69,7 +69,4 @@ public static partial class Scenes
 
     static void BuildMapMenu() {
     }
-
-    static void BuildLevel() {
-    }
 }

@@ -884,9 +884,9 @@ public class Npc : MonoBehaviour {
 			if(stats.hp > 0 && afflictions.TryGetValue(type, out totalTime) && totalTime > time) {
 				yield return new WaitForSeconds(1F);				
 				if(changeHp){
+					stats.hp = Mathf.Clamp(stats.hp - effectDmg, 0, stats.maxHp);
+					if(hpBar != null){ hpBar.UpdateBar(stats.hp, stats.maxHp); }
 					if(stats.hp > 0){
-						stats.hp = Mathf.Clamp(stats.hp - effectDmg, 0, stats.maxHp);
-						if(hpBar != null){ hpBar.UpdateBar(stats.hp, stats.maxHp); }
 						if(character.animator.speed > 0 && effectDmg > 0){
 							character.animator.SetTrigger("damage");
 						}

@@ -672,6 +672,9 @@ namespace UnityEngine
 				var list = deferred.ToArray();
 				deferred.Clear();
 				foreach (var mb in list) {
+					Cloner.FillNulls(mb);
+				}
+				foreach (var mb in list) {
 					TryAwake(mb);
 				}
 			}

@@ -225,6 +225,17 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// A scene's scripts come as its file holds them (Unity's deserializer): a null string, array,
+		// list or [Serializable] object field is an empty one.
+		internal static void FillNulls(object o)
+		{
+			foreach (var f in SerializedFields.Of(o.GetType())) {
+				if (f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType)) {
+					f.SetValue(o, CopyValue(null, f.FieldType, null, 0));
+				}
+			}
+		}
+
 		// With the parameterless constructor when there is one (field initializers run), else uninitialized.
 		internal static object NewInstance(Type type)
 		{

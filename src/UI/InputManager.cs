@@ -67,6 +67,10 @@ namespace UI
                         DetectTouch();
                     }
 
+                    // check mouse and keys
+                    DetectMouse();
+                    DetectKeyboard();
+
                     // check if player is idle
                     CheckPlayerIdle();
                 }

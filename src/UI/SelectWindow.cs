@@ -322,12 +322,13 @@ namespace UI
 
                 yield return new WaitForSeconds(moveDelay);
 
+                int first = selectButtons[0].objectType;
                 for (int i = 0; i < count; i++)
                 {
                     n = i + 1;
                     if (n >= count) n = 0;
 
-                    selectButtons[i].Init(ObjectKinds.boost, selectButtons[n].objectType);
+                    selectButtons[i].Init(ObjectKinds.boost, n == 0 ? first : selectButtons[n].objectType);
                 }
 
                 if(opened) AudioManager.PlayCollection(22, AudioKinds.general);
