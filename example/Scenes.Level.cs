@@ -140,6 +140,7 @@ public static partial class Scenes
         button.button = button.gameObject.AddComponent<Button>();
         button.timer = Prefab<Image>("Timer", button.transform);
         button.icon = Prefab<Image>("Icon", button.transform);
+        button.icon.sprite = Sprite("UI/EmptySlot");
         return button;
     }
 

@@ -119,7 +119,7 @@ public class LevelTests
         int cost = GameData.GetNpcData(ObjectKinds.unit, (int)UnitTypes.farmer, 1).energyCost;
 
         Assert.True(UI.EnergyButton.GetAmount() < cost);
-        farmer.button.onClick.Invoke();
+        Assert.False(Host.Click(farmer.button));
         Assert.Empty(Play.Active(ObjectKinds.unit));
 
         Assert.True(Host.RunUntil(() => UI.EnergyButton.GetAmount() >= cost, 20f));
