@@ -218,6 +218,7 @@ public class LevelTests
         Host.Run(0.5f);
         Input.SetKey(KeyCode.LeftArrow, false);
         Assert.True(Player.GetPos().x < x - 0.5f);
+        Assert.Empty(Host.errors);
     }
 
     [Fact]
@@ -231,6 +232,7 @@ public class LevelTests
 
         Assert.Equal(ActionStates.dead, enemy.actionState);
         Assert.Equal(1, GameManager.playData.enemiesKilled);
+        Assert.Empty(Host.errors);
     }
 
     [Fact]

@@ -46,6 +46,7 @@ public class SelectTests
         Assert.True(Host.Click(UI.SelectMenu.instance.backButton));
 
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MapMenu", 10f));
+        Assert.Empty(Host.errors);
     }
 
     [Fact]
@@ -59,6 +60,7 @@ public class SelectTests
         Play.UntilRunning();
         Assert.Equal(new[] { (int)UnitTypes.farmer }, UI.Level.GetSelectedFinal(ObjectKinds.unit));
         Assert.Single(UI.Level.instance.gameButtons[ObjectKinds.unit]);
+        Assert.Empty(Host.errors);
     }
 
     [Fact]
