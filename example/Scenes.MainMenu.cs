@@ -66,7 +66,4 @@ public static partial class Scenes
         settings.continueText = Label("Text", settings.continueButton.transform);
         return settings;
     }
-
-    static void BuildLevel() {
-    }
 }
