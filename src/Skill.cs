@@ -536,7 +536,7 @@ public class Skill : MonoBehaviour {
         }
 
         // Skill at x 0 with a collider from 2 to 3 gives min(2, 3) = 2.
-        distance = Mathf.Min(Mathf.Abs(targetController.character.thisCollider.bounds.min.x - thisTransform.position.x), targetController.character.thisCollider.bounds.max.x - thisTransform.position.x);
+        distance = Mathf.Min(Mathf.Abs(targetController.character.thisCollider.bounds.min.x - thisTransform.position.x), Mathf.Abs(targetController.character.thisCollider.bounds.max.x - thisTransform.position.x));
 
         return distance < range;
     }

@@ -25,6 +25,15 @@ public class AudioTests
     }
 
     [Fact]
+    public void ALevelPlaysLevelMusic() {
+        Play.Level1();
+        Host.Run(1.5f);
+
+        Assert.True(Music("level").isPlaying);
+        Assert.False(Music("menu").isPlaying);
+    }
+
+    [Fact]
     public void EffectsFollowTheSoundSetting() {
         Game.Boot();
         Host.Run(2f);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -5,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// Job 7: the endless window lists every map, locked until its world is won, and plays an
-/// endless run on an unlocked one.
+/// endless run on an unlocked one; waves follow one another, kills and seconds score, the
+/// defeat that ends the run saves the score as the map's record.
 /// </summary>
 [Collection("Game")]
 public class EndlessTests
@@ -31,5 +33,54 @@ public class EndlessTests
         Assert.Equal(LevelTypes.endless, GameManager.playData.levelType);
         Assert.Equal(MapTypes.forest, GameManager.playData.mapType);
         Assert.NotEmpty(GameManager.playData.spawnList);
+    }
+
+    static void RunForest() {
+        Play.Boot((ObjectKinds.unit, (int)UnitTypes.farmer));
+        GameManager.PlayEndlessLevel(MapTypes.forest);
+        Play.UntilRunning();
+    }
+
+    [Fact]
+    public void AfterTheFirstWaveAnotherWaveStarts() {
+        RunForest();
+        PlayerBase.invulnerable = true;
+        Dictionary<int, List<GameData.SpawnData>> waves = GameData.endlessLevelSpawn[MapTypes.forest];
+        Assert.Same(waves[1], GameManager.playData.spawnList);
+
+        Assert.True(Host.RunUntil(() => GameManager.playData.spawnList != waves[1], 600f));
+
+        Assert.Contains(GameManager.playData.spawnList, waves.Where(w => w.Key != 1).Select(w => w.Value));
+        Assert.Equal(GameStates.running, GameManager.gameState);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void AKillAddsTheKillScore() {
+        RunForest();
+        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
+        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
+        int score = GameManager.playData.endlessScore;
+
+        enemy.TakeDamage(new GameData.AttackData { dmg = enemy.stats.hp, objectKind = ObjectKinds.unit });
+
+        Assert.Equal(score + Settings.endlessKillScore, GameManager.playData.endlessScore);
+        Assert.Equal(GameManager.playData.endlessScore.ToString(), UI.EndlessTimer.instance.score.text);
+    }
+
+    [Fact]
+    public void TheRunEndsInDefeatAndSavesTheScoreAsTheRecord() {
+        RunForest();
+        Host.Run(3f);
+        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
+
+        while (PlayerBase.hp > 0) {
+            PlayerBase.TakeDamage(Play.Active(ObjectKinds.enemy)[0]);
+        }
+
+        Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
+        Assert.True(GameManager.playData.endlessScore > 0);
+        Assert.Equal(GameManager.playData.endlessScore, DataManager.GetEndlessHighscore(MapTypes.forest));
+        Assert.Empty(Host.errors);
     }
 }

@@ -204,6 +204,22 @@ public class LevelTests
     }
 
     [Fact]
+    public void ASkillSparesAnEnemyFarBehindIt() {
+        Play.Boot((ObjectKinds.unit, (int)UnitTypes.farmer), (ObjectKinds.skill, (int)SkillTypes.forceOfWrath));
+        GameManager.PlayLevel(2);
+        Play.UntilRunning();
+        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
+        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
+        enemy.thisTransform.position = new Vector3(Player.GetPos().x - 15f, enemy.thisTransform.position.y);
+        float hp = enemy.stats.hp;
+
+        Assert.True(Host.Click(UI.Level.instance.gameButtons[ObjectKinds.skill].Single().button));
+        Host.Run(3f);
+
+        Assert.Equal(hp, enemy.stats.hp);
+    }
+
+    [Fact]
     public void TheArrowKeysMoveThePlayer() {
         Play.Level1();
         float x = Player.GetPos().x;

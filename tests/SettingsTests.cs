@@ -1,10 +1,11 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Job 10 in the main menu and job 12: the settings window's toggles act at once and are saved;
-/// the language switch refreshes the menu's texts.
+/// Jobs 10 and 12: the settings window's toggles act at once and are saved; the language switch
+/// refreshes the menu's texts; in a level the window pauses, and continue or retry go on.
 /// </summary>
 [Collection("Game")]
 public class SettingsTests
@@ -42,5 +43,38 @@ public class SettingsTests
         Assert.Equal(TextManager.GetText(TextTypes.play), UI.MainMenu.instance.playButtonText.text);
         Assert.Equal("Spielen", UI.MainMenu.instance.playButtonText.text);
         Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void PauseThenRetryReplaysTheSameLevel() {
+        Play.Level1();
+        UI.SettingsWindow pause = UI.SettingsWindow.instance;
+
+        Assert.True(Host.Click(UI.Main.instance.settingsButton));
+        Host.Run(0.2f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(TextManager.GetText(TextTypes.pauseRetry), pause.retryText.text);
+
+        Assert.True(Host.Click(pause.retryButton));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Loader", 5f));
+        Play.UntilRunning();
+        Assert.Equal(1, GameManager.playData.level);
+        Assert.Equal(LevelTypes.normal, GameManager.playData.levelType);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void PauseThenContinueGoesOn() {
+        Play.Level1();
+        UI.SettingsWindow pause = UI.SettingsWindow.instance;
+        Assert.True(Host.Click(UI.Main.instance.settingsButton));
+        Host.Run(0.2f);
+
+        Assert.True(Host.Click(pause.continueButton));
+
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0f, pause.window.alpha);
+        Assert.Equal(GameStates.running, GameManager.gameState);
     }
 }
