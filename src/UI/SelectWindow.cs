@@ -89,7 +89,7 @@ namespace UI
 
             foreach (int objectType in selectableList)
             {
-                // The inactive unit type is never offered.
+                // The player is never offered.
                 if (kind != ObjectKinds.unit || (kind == ObjectKinds.unit && objectType != (int)UnitTypes.player))
                 {
                     // sort by unlock level
