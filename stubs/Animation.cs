@@ -109,9 +109,7 @@ namespace UnityEngine
 
 		// What it was told, for the host and tests.
 		public readonly Dictionary<int, string> layerStates = new Dictionary<int, string>();
-		public readonly List<string> playedStates = new List<string>();
 		public readonly HashSet<string> triggers = new HashSet<string>();
-		public readonly Dictionary<string, int> triggerCounts = new Dictionary<string, int>();
 		public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public readonly Dictionary<string, int> integers = new Dictionary<string, int>();
@@ -145,7 +143,6 @@ namespace UnityEngine
 				layer = 0;
 			}
 			layerStates[layer] = stateName;
-			playedStates.Add(stateName);
 		}
 
 		public void Play(string stateName, int layer, float normalizedTime)
@@ -161,7 +158,6 @@ namespace UnityEngine
 		public void SetTrigger(string name)
 		{
 			triggers.Add(name);
-			triggerCounts[name] = (triggerCounts.TryGetValue(name, out var n) ? n : 0) + 1;
 		}
 
 		public void ResetTrigger(string name)
@@ -198,7 +194,7 @@ namespace UnityEngine
 		public string name { get; internal set; }
 	}
 
-	// Legacy animation: the states it holds (none unless the host adds clips); Play and Stop are recorded.
+	// Legacy animation: the states it holds (none: no clips are loaded); Play and Stop are recorded.
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
@@ -211,12 +207,6 @@ namespace UnityEngine
 
 		// The state last played, null when stopped.
 		public string playing { get; private set; }
-
-		// Host: adds a state of that name.
-		public void AddState(string name)
-		{
-			states.Add(new AnimationState { name = name });
-		}
 
 		public bool Play(string animation)
 		{

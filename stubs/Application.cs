@@ -67,7 +67,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Writes to the console (all to stdout) and to Host.log.
+	// Writes to the console (all to stdout).
 	public static class Debug
 	{
 		public static void Log(object message) => Write("", message);
@@ -77,7 +77,6 @@ namespace UnityEngine
 		static void Write(string prefix, object message)
 		{
 			string line = prefix + (message?.ToString() ?? "Null");
-			Host.log.Add(line);
 			if (Host.echoLog) {
 				Console.WriteLine(line);
 			}

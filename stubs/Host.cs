@@ -22,12 +22,8 @@ namespace UnityEngine
 	public static class Host
 	{
 		public static readonly List<Exception> errors = new List<Exception>();
-		// Every line Debug.Log/LogWarning/LogError wrote ("Warning: " / "Error: " prefixed).
-		public static readonly List<string> log = new List<string>();
-		// When false, Debug output is only kept in Host.log and not written to the console.
+		// When false, Debug output is not written to the console.
 		public static bool echoLog = true;
-
-		public static int frameCount => Engine.frameCount;
 
 		public static void Step(float deltaTime = 1f / 60f)
 		{
@@ -159,23 +155,6 @@ namespace UnityEngine
 		{
 			var all = FindAll<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default;
-		}
-
-		// A live scene GameObject by name (inactive ones too), or null.
-		public static GameObject FindObject(string name)
-		{
-			foreach (var go in Engine.objects) {
-				if (!go.destroyed && !go.isAsset && go.name == name) {
-					return go;
-				}
-			}
-			return null;
-		}
-
-		// The live scene's root objects (DontDestroyOnLoad ones included).
-		public static GameObject[] RootObjects()
-		{
-			return Engine.objects.Where(g => !g.destroyed && !g.isAsset && ReferenceEquals(g.transform.parentInternal, null)).ToArray();
 		}
 	}
 
@@ -774,7 +753,6 @@ namespace UnityEngine
 			Advertisements.Advertisement.ResetState();
 			EventSystem.current = null;
 			Host.errors.Clear();
-			Host.log.Clear();
 		}
 	}
 }
