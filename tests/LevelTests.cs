@@ -163,6 +163,9 @@ public class LevelTests
         Assert.Equal(1, DataManager.GetLevel(ObjectKinds.unit, (int)UnitTypes.swordman));
         Assert.True(UI.GameOverWindow.instance.victoryBanner.enabled);
         Assert.Empty(Host.errors);
+
+        Assert.True(Host.Click(UI.GameOverWindow.instance.nextButton));
+        Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MapMenu", 5f));
     }
 
     [Fact]
