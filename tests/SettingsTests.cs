@@ -45,13 +45,19 @@ public class SettingsTests
         Assert.Empty(Host.errors);
     }
 
-    [Fact]
-    public void PauseThenRetryReplaysTheSameLevel() {
+    /// <summary>
+    /// Level 1 running, paused through the level's settings button.
+    /// </summary>
+    static UI.SettingsWindow PauseLevel1() {
         Play.Level1();
-        UI.SettingsWindow pause = UI.SettingsWindow.instance;
-
         Assert.True(Host.Click(UI.Main.instance.settingsButton));
         Host.Run(0.2f);
+        return UI.SettingsWindow.instance;
+    }
+
+    [Fact]
+    public void PauseThenRetryReplaysTheSameLevel() {
+        UI.SettingsWindow pause = PauseLevel1();
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(TextManager.GetText(TextTypes.pauseRetry), pause.retryText.text);
 
@@ -66,10 +72,7 @@ public class SettingsTests
 
     [Fact]
     public void PauseThenContinueGoesOn() {
-        Play.Level1();
-        UI.SettingsWindow pause = UI.SettingsWindow.instance;
-        Assert.True(Host.Click(UI.Main.instance.settingsButton));
-        Host.Run(0.2f);
+        UI.SettingsWindow pause = PauseLevel1();
 
         Assert.True(Host.Click(pause.continueButton));
 
