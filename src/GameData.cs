@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -221,44 +222,44 @@ public static class GameData
         }
     }
 
-    static void LoadUnits() {
-        foreach (Dictionary<string, object> row in CSVReader.Read(Settings.unitFile)) {
-            UnitTypes type;
+    /// <summary>
+    /// The rows of a data file by the value of T that their name column holds; a row whose name
+    /// is not a T is left out with a warning.
+    /// </summary>
+    static Dictionary<T, Dictionary<string, object>> ReadByName<T>(string file) where T : IComparable, IFormattable, IConvertible {
+        Dictionary<T, Dictionary<string, object>> rows = new Dictionary<T, Dictionary<string, object>>();
+        foreach (Dictionary<string, object> row in CSVReader.Read(file)) {
+            T type;
             if (row.TryGetEnum(GameDataTypes.name.ToString(), out type)) {
-                units[type] = ReadNpc(row, type == UnitTypes.player ? ObjectKinds.player : ObjectKinds.unit);
+                rows[type] = row;
             }
             else {
-                Helper.LogWarning("Unknown unit in " + Settings.unitFile + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
+                Helper.LogWarning("Unknown " + typeof(T).Name + " in " + file + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
             }
+        }
+        return rows;
+    }
+
+    static void LoadUnits() {
+        foreach (KeyValuePair<UnitTypes, Dictionary<string, object>> row in ReadByName<UnitTypes>(Settings.unitFile)) {
+            units[row.Key] = ReadNpc(row.Value, row.Key == UnitTypes.player ? ObjectKinds.player : ObjectKinds.unit);
         }
     }
 
     static void LoadTowers() {
-        foreach (Dictionary<string, object> row in CSVReader.Read(Settings.towerFile)) {
-            TowerTypes type;
-            if (row.TryGetEnum(GameDataTypes.name.ToString(), out type)) {
-                towers[type] = ReadNpc(row, ObjectKinds.tower);
-            }
-            else {
-                Helper.LogWarning("Unknown tower in " + Settings.towerFile + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
-            }
+        foreach (KeyValuePair<TowerTypes, Dictionary<string, object>> row in ReadByName<TowerTypes>(Settings.towerFile)) {
+            towers[row.Key] = ReadNpc(row.Value, ObjectKinds.tower);
         }
     }
 
     static void LoadSkills() {
-        foreach (Dictionary<string, object> row in CSVReader.Read(Settings.skillFile)) {
-            SkillTypes type;
-            if (row.TryGetEnum(GameDataTypes.name.ToString(), out type)) {
-                SkillData data = new SkillData();
-                data.attackData = ReadAttack(row, ObjectKinds.skill);
-                data.duration = row.TryGetDouble(GameDataTypes.duration.ToString(), 0f);
-                data.refresh = row.TryGetDouble(GameDataTypes.refresh.ToString(), 0f);
-                data.unlockLevel = row.TryGetInt(unlockLevelColumn, 0);
-                skills[type] = data;
-            }
-            else {
-                Helper.LogWarning("Unknown skill in " + Settings.skillFile + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
-            }
+        foreach (KeyValuePair<SkillTypes, Dictionary<string, object>> row in ReadByName<SkillTypes>(Settings.skillFile)) {
+            SkillData data = new SkillData();
+            data.attackData = ReadAttack(row.Value, ObjectKinds.skill);
+            data.duration = row.Value.TryGetDouble(GameDataTypes.duration.ToString(), 0f);
+            data.refresh = row.Value.TryGetDouble(GameDataTypes.refresh.ToString(), 0f);
+            data.unlockLevel = row.Value.TryGetInt(unlockLevelColumn, 0);
+            skills[row.Key] = data;
         }
     }
 
@@ -267,27 +268,8 @@ public static class GameData
     /// category has none), with the values of its own row in the specific file put over it.
     /// </summary>
     static void LoadEnemies() {
-        Dictionary<EnemyCategories, Dictionary<string, object>> categories = new Dictionary<EnemyCategories, Dictionary<string, object>>();
-        foreach (Dictionary<string, object> row in CSVReader.Read(Settings.enemyFile)) {
-            EnemyCategories category;
-            if (row.TryGetEnum(GameDataTypes.name.ToString(), out category)) {
-                categories[category] = row;
-            }
-            else {
-                Helper.LogWarning("Unknown enemy category in " + Settings.enemyFile + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
-            }
-        }
-
-        Dictionary<EnemyTypes, Dictionary<string, object>> specific = new Dictionary<EnemyTypes, Dictionary<string, object>>();
-        foreach (Dictionary<string, object> row in CSVReader.Read(Settings.enemyFileSpecific)) {
-            EnemyTypes type;
-            if (row.TryGetEnum(GameDataTypes.name.ToString(), out type)) {
-                specific[type] = row;
-            }
-            else {
-                Helper.LogWarning("Unknown enemy in " + Settings.enemyFileSpecific + ": " + row.TryGetString(GameDataTypes.name.ToString(), string.Empty));
-            }
-        }
+        Dictionary<EnemyCategories, Dictionary<string, object>> categories = ReadByName<EnemyCategories>(Settings.enemyFile);
+        Dictionary<EnemyTypes, Dictionary<string, object>> specific = ReadByName<EnemyTypes>(Settings.enemyFileSpecific);
 
         foreach (EnemyTypes type in Helper.GetEnumValues<EnemyTypes>()) {
             Dictionary<string, object> baseRow;
