@@ -58,8 +58,7 @@ public class EndlessTests
     [Fact]
     public void AKillAddsTheKillScore() {
         RunForest();
-        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
-        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
+        Npc enemy = Play.FirstEnemy();
         int score = GameManager.playData.endlessScore;
 
         enemy.TakeDamage(new GameData.AttackData { dmg = enemy.stats.hp, objectKind = ObjectKinds.unit });
@@ -72,11 +71,8 @@ public class EndlessTests
     public void TheRunEndsInDefeatAndSavesTheScoreAsTheRecord() {
         RunForest();
         Host.Run(3f);
-        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
 
-        while (PlayerBase.hp > 0) {
-            PlayerBase.TakeDamage(Play.Active(ObjectKinds.enemy)[0]);
-        }
+        Play.DestroyBase(Play.FirstEnemy());
 
         Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
         Assert.True(GameManager.playData.endlessScore > 0);

@@ -91,6 +91,23 @@ public static class Play
     public static List<Npc> Active(ObjectKinds kind) {
         return GameManager.npcActive.Where(n => n.objectKind == kind).ToList();
     }
+
+    /// <summary>
+    /// Runs frames until an enemy is out, and gives the first.
+    /// </summary>
+    public static Npc FirstEnemy(float seconds = 10f) {
+        Assert.True(Host.RunUntil(() => Active(ObjectKinds.enemy).Count > 0, seconds));
+        return Active(ObjectKinds.enemy)[0];
+    }
+
+    /// <summary>
+    /// The enemy's hits bring the player base down, through the entry point enemy hits use.
+    /// </summary>
+    public static void DestroyBase(Npc enemy) {
+        while (PlayerBase.hp > 0) {
+            PlayerBase.TakeDamage(enemy);
+        }
+    }
 }
 
 /// <summary>
@@ -171,12 +188,7 @@ public class LevelTests
     [Fact]
     public void TheBaseDestroyedIsADefeat() {
         Play.Level1();
-        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 5f));
-        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
-
-        while (PlayerBase.hp > 0) {
-            PlayerBase.TakeDamage(enemy);
-        }
+        Play.DestroyBase(Play.FirstEnemy(5f));
 
         Assert.Equal(LevelResults.defeat, GameManager.playData.levelResult);
         Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
@@ -211,8 +223,7 @@ public class LevelTests
         Play.Boot((ObjectKinds.unit, (int)UnitTypes.farmer), (ObjectKinds.skill, (int)SkillTypes.forceOfWrath));
         GameManager.PlayLevel(2);
         Play.UntilRunning();
-        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 10f));
-        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
+        Npc enemy = Play.FirstEnemy(10f);
         enemy.thisTransform.position = new Vector3(Player.GetPos().x - 15f, enemy.thisTransform.position.y);
         float hp = enemy.stats.hp;
 
@@ -243,8 +254,7 @@ public class LevelTests
     [Fact]
     public void AnEnemyBurnedToDeathDiesAndCounts() {
         Play.Level1();
-        Assert.True(Host.RunUntil(() => Play.Active(ObjectKinds.enemy).Count > 0, 5f));
-        Npc enemy = Play.Active(ObjectKinds.enemy)[0];
+        Npc enemy = Play.FirstEnemy(5f);
 
         enemy.AddAffliction(enemy.stats.hp, EffectTypes.fire, 1f);
         Host.Run(1.5f);
