@@ -38,18 +38,8 @@ public static partial class Scenes
     static UI.SettingsWindow SettingsWindow(Transform parent) {
         UI.SettingsWindow settings = Window<UI.SettingsWindow>("SettingsWindow", parent);
         Transform t = settings.transform;
-        settings.musicToggle = Add<Toggle>("MusicToggle", t);
-        settings.musicOn = Object("MusicOn", settings.musicToggle.transform).transform;
-        settings.musicOff = Object("MusicOff", settings.musicToggle.transform).transform;
-        settings.musicText = Label("MusicText", t);
-        settings.musicOnText = Label("Text", settings.musicOn);
-        settings.musicOffText = Label("Text", settings.musicOff);
-        settings.sfxToggle = Add<Toggle>("SfxToggle", t);
-        settings.sfxOn = Object("SfxOn", settings.sfxToggle.transform).transform;
-        settings.sfxOff = Object("SfxOff", settings.sfxToggle.transform).transform;
-        settings.sfxText = Label("SfxText", t);
-        settings.sfxOnText = Label("Text", settings.sfxOn);
-        settings.sfxOffText = Label("Text", settings.sfxOff);
+        (settings.musicToggle, settings.musicOn, settings.musicOff, settings.musicText, settings.musicOnText, settings.musicOffText) = OnOffToggle("Music", t);
+        (settings.sfxToggle, settings.sfxOn, settings.sfxOff, settings.sfxText, settings.sfxOnText, settings.sfxOffText) = OnOffToggle("Sfx", t);
         settings.langToggle = Add<Toggle>("LangToggle", t);
         settings.langText = Label("LangText", t);
         settings.langEnText = Label("English", settings.langToggle.transform);
@@ -65,5 +55,16 @@ public static partial class Scenes
         settings.continueButton = Button("ContinueButton", t);
         settings.continueText = Label("Text", settings.continueButton.transform);
         return settings;
+    }
+
+    /// <summary>
+    /// An on/off toggle of the settings window: the toggle with its on and off marks, its label,
+    /// and the marks' labels.
+    /// </summary>
+    static (Toggle, Transform, Transform, Text, Text, Text) OnOffToggle(string name, Transform parent) {
+        Toggle toggle = Add<Toggle>(name + "Toggle", parent);
+        Transform on = Object(name + "On", toggle.transform).transform;
+        Transform off = Object(name + "Off", toggle.transform).transform;
+        return (toggle, on, off, Label(name + "Text", parent), Label("Text", on), Label("Text", off));
     }
 }
