@@ -80,6 +80,9 @@ public static partial class Scenes
         gameOver.diamondLevelBonus = Label("DiamondLevelBonus", g);
         gameOver.diamondCollected = Label("DiamondCollected", g);
         gameOver.diamondTotal = Label("DiamondTotal", g);
+        gameOver.endlessScore = Group("EndlessScore", g);
+        gameOver.bestScoreTile = Label("BestScoreTitle", gameOver.endlessScore.transform);
+        gameOver.bestScoreAmount = Label("BestScoreAmount", gameOver.endlessScore.transform);
         gameOver.nextButton = Button("NextButton", g);
         gameOver.replayButton = Button("ReplayButton", g);
 
@@ -89,7 +92,7 @@ public static partial class Scenes
         tutorial.arrow = Group("Arrow", tutorial.transform);
         tutorial.glow = Group("Glow", tutorial.transform);
 
-        SettingsWindow(canvas.transform);
+        SettingsWindow(canvas.transform, pause: true);
     }
 
     /// <summary>
@@ -97,9 +100,7 @@ public static partial class Scenes
     /// showing what is picked; the boost window has no slots.
     /// </summary>
     static UI.SelectMenu.SelectView SelectView(ObjectKinds kind, Transform parent, UI.SelectButton content, UI.GameButton slot) {
-        UI.SelectWindow window = Add<UI.SelectWindow>(kind + "Window", parent);
-        window.window = window.gameObject.AddComponent<CanvasGroup>();
-        window.window.alpha = 0f;
+        UI.SelectWindow window = Window<UI.SelectWindow>(kind + "Window", parent);
         window.kind = kind;
         window.contentPrefab = content;
         window.container = Object("Container", window.transform).AddComponent<RectTransform>();
@@ -114,6 +115,7 @@ public static partial class Scenes
         UI.SelectButton button = Prefab<UI.SelectButton>("SelectButton");
         Transform t = button.transform;
         button.toggle = t.gameObject.AddComponent<Toggle>();
+        button.toggle.isOn = false;
         button.buttonFrame = t.gameObject.AddComponent<Image>();
         button.iconFrame = Sprite("UI/IconFrame");
         button.selectedFrame = Sprite("UI/SelectedFrame");

@@ -32,28 +32,27 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The settings window of the main menu, and the pause window of a level: music, sound and
-    /// language toggles; save and cancel; continue, retry and home.
+    /// The settings window of the menus (language toggle, save and cancel) or the pause window of
+    /// a level (continue, retry and home), each with music and sound toggles: only the controls
+    /// whose labels SettingsWindow.SetText fills in that scene.
     /// </summary>
-    static UI.SettingsWindow SettingsWindow(Transform parent) {
+    static UI.SettingsWindow SettingsWindow(Transform parent, bool pause = false) {
         UI.SettingsWindow settings = Window<UI.SettingsWindow>("SettingsWindow", parent);
         Transform t = settings.transform;
         (settings.musicToggle, settings.musicOn, settings.musicOff, settings.musicText, settings.musicOnText, settings.musicOffText) = OnOffToggle("Music", t);
         (settings.sfxToggle, settings.sfxOn, settings.sfxOff, settings.sfxText, settings.sfxOnText, settings.sfxOffText) = OnOffToggle("Sfx", t);
+        if (pause) {
+            (settings.retryButton, settings.retryText) = LabelledButton("RetryButton", t);
+            (settings.homeButton, settings.homeText) = LabelledButton("HomeButton", t);
+            (settings.continueButton, settings.continueText) = LabelledButton("ContinueButton", t);
+            return settings;
+        }
         settings.langToggle = Add<Toggle>("LangToggle", t);
         settings.langText = Label("LangText", t);
         settings.langEnText = Label("English", settings.langToggle.transform);
         settings.langDeText = Label("German", settings.langToggle.transform);
-        settings.cancelButton = Button("CancelButton", t);
-        settings.cancelText = Label("Text", settings.cancelButton.transform);
-        settings.saveButton = Button("SaveButton", t);
-        settings.saveText = Label("Text", settings.saveButton.transform);
-        settings.retryButton = Button("RetryButton", t);
-        settings.retryText = Label("Text", settings.retryButton.transform);
-        settings.homeButton = Button("HomeButton", t);
-        settings.homeText = Label("Text", settings.homeButton.transform);
-        settings.continueButton = Button("ContinueButton", t);
-        settings.continueText = Label("Text", settings.continueButton.transform);
+        (settings.cancelButton, settings.cancelText) = LabelledButton("CancelButton", t);
+        (settings.saveButton, settings.saveText) = LabelledButton("SaveButton", t);
         return settings;
     }
 

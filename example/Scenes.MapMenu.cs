@@ -4,8 +4,9 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
     /// <summary>
-    /// The world map: counters and window buttons, the map with its level buttons, the windows
-    /// the map opens, the purchase popup, the store and ads managers, and the settings button.
+    /// The world map: back button, counters with their info popups and window buttons, the map
+    /// with its level buttons, world backgrounds and fade, the windows the map opens, the purchase
+    /// popup, the store and ads managers, and the settings button.
     /// </summary>
     static void BuildMapMenu() {
         Canvas canvas = Canvas("Canvas");
@@ -18,14 +19,20 @@ public static partial class Scenes
         menu.mapContent = Add<RectTransform>("MapContent", m);
         UI.Map map = Add<UI.Map>("Map", menu.mapContent);
         map.levelButtonPrefab = LevelButton();
+        MapBackgrounds(map.transform);
         Object("levelButtons", menu.mapContent);
-        menu.endlessWindowButton = Button("EndlessButton", m);
-        menu.upgradeWindowButton = Button("UpgradeButton", m);
+        menu.backButton = Button("BackButton", m);
+        (menu.endlessWindowButton, menu.endlessWindowButtonText) = LabelledButton("EndlessButton", m);
+        (menu.upgradeWindowButton, menu.upgradeWindowButtonText) = LabelledButton("UpgradeButton", m);
         menu.upgradeWindowButtonCanvasGroup = menu.upgradeWindowButton.gameObject.AddComponent<CanvasGroup>();
         menu.shopButton = Button("ShopButton", m);
         menu.boostAmount = Label("BoostAmount", m);
         menu.diamondAmount = Label("DiamondAmount", m);
         menu.starsAmount = Label("StarsAmount", m);
+        menu.starsPopupButton = Button("StarsPopupButton", m);
+        menu.diamondPopupButton = Button("DiamondPopupButton", m);
+        menu.starsExplanation = Popup("StarsExplanation", c);
+        menu.diamondsExplanation = Popup("DiamondsExplanation", c);
 
         UI.Main main = Add<UI.Main>("Main", c);
         main.canvas = canvas;
@@ -34,15 +41,19 @@ public static partial class Scenes
         SettingsWindow(c);
 
         UI.BossWindow boss = Window<UI.BossWindow>("BossWindow", c);
-        boss.unlockButton = Button("UnlockButton", boss.transform);
-        boss.unlockButtonText = Label("Text", boss.unlockButton.transform);
+        boss.info = Label("Info", boss.transform);
+        boss.slider = Add<Slider>("Slider", boss.transform);
+        boss.sliderText = Label("Text", boss.slider.transform);
+        (boss.unlockButton, boss.unlockButtonText) = LabelledButton("UnlockButton", boss.transform);
+        boss.glow = Image("Glow", boss.unlockButton.transform);
 
         UI.ChallengeWindow challenge = Window<UI.ChallengeWindow>("ChallengeWindow", c);
         challenge.info = Label("Info", challenge.transform);
         challenge.acceptButton = Button("AcceptButton", challenge.transform);
 
         UI.FullVersionWindow full = Window<UI.FullVersionWindow>("FullVersionWindow", c);
-        full.buyFullVersion = Button("BuyButton", full.transform);
+        (full.fullVersionReasonText1, full.fullVersionReasonText2, full.fullVersionReasonText3, full.fullVersionReasonText4, full.fullVersionReasonText5) = Reasons(full.transform);
+        (full.buyFullVersion, full.fullVersionButtonText) = LabelledButton("BuyButton", full.transform);
 
         UI.BossSlainWindow slain = Window<UI.BossSlainWindow>("BossSlainWindow", c);
         slain.worldUnlockedText = Label("WorldUnlocked", slain.transform);
@@ -68,10 +79,13 @@ public static partial class Scenes
 
         UI.ShopWindow shop = Window<UI.ShopWindow>("ShopWindow", c);
         Transform s = shop.transform;
+        shop.boostTitle = Label("BoostTitle", s);
         shop.boostAmountText = Label("BoostAmount", s);
-        shop.getBoostButton = Button("GetBoostButton", s);
-        shop.buyFullVersion = Button("BuyButton", s);
-        shop.restoreButton = Button("RestoreButton", s);
+        (shop.getBoostButton, shop.getBoostButtonText) = LabelledButton("GetBoostButton", s);
+        shop.fullVersionTitle = Label("FullVersionTitle", s);
+        (shop.fullVersionReasonText1, shop.fullVersionReasonText2, shop.fullVersionReasonText3, shop.fullVersionReasonText4, shop.fullVersionReasonText5) = Reasons(s);
+        (shop.buyFullVersion, shop.fullVersionButtonText) = LabelledButton("BuyButton", s);
+        (shop.restoreButton, shop.restoreButtonText) = LabelledButton("RestoreButton", s);
 
         UI.EndlessWindow endless = Window<UI.EndlessWindow>("EndlessWindow", c);
         endless.container = Add<RectTransform>("Container", endless.transform);
@@ -86,6 +100,28 @@ public static partial class Scenes
 
         Add<UI.Purchaser>("Purchaser");
         Add<UI.AdManager>("AdManager");
+    }
+
+    /// <summary>
+    /// The five reasons to buy the full version, as the full-version window and the shop list them.
+    /// </summary>
+    static (Text, Text, Text, Text, Text) Reasons(Transform parent) {
+        return (Label("Reason1", parent), Label("Reason2", parent), Label("Reason3", parent), Label("Reason4", parent), Label("Reason5", parent));
+    }
+
+    /// <summary>
+    /// What Map.Start finds under the map by name: "Backgrounds", a plain container of one
+    /// background per world (21 units wide, side by side, each around its world's level buttons),
+    /// and the "Fade" over the worlds that are still locked.
+    /// </summary>
+    static void MapBackgrounds(Transform map) {
+        Transform backgrounds = Object("Backgrounds", map).transform;
+        for (int world = 0; world < UI.Map.endLevels.Count; world++) {
+            RectTransform background = Add<RectTransform>("Background" + (world + 1), backgrounds);
+            background.localPosition = new Vector3(21f * world, 0f, 0f);
+            background.rect = new Rect(-10.5f, -6f, 21f, 12f);
+        }
+        Object("Fade", map);
     }
 
     /// <summary>

@@ -46,6 +46,14 @@ public static partial class Scenes
         return Add<Button>(name, parent);
     }
 
+    /// <summary>
+    /// A button with its label as the child "Text".
+    /// </summary>
+    static (Button, Text) LabelledButton(string name, Transform parent) {
+        Button button = Button(name, parent);
+        return (button, Label("Text", button.transform));
+    }
+
     static Image Image(string name, Transform parent) {
         return Add<Image>(name, parent);
     }
@@ -57,12 +65,14 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// Window fields every window has: a closed canvas group, a title and a close button.
+    /// Window fields every window has: a closed canvas group (hidden and taking no clicks until
+    /// the window opens), a title and a close button.
     /// </summary>
     static T Window<T>(string name, Transform parent) where T : UI.Window {
         T window = Add<T>(name, parent);
         window.window = window.gameObject.AddComponent<CanvasGroup>();
         window.window.alpha = 0f;
+        window.window.blocksRaycasts = false;
         window.title = Label("Title", window.transform);
         window.closeButton = Button("Close", window.transform);
         return window;

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// Job 7: the endless window lists every map, locked until its world is won, and plays an
 /// endless run on an unlocked one; waves follow one another, kills and seconds score, the
-/// defeat that ends the run saves the score as the map's record.
+/// defeat that ends the run saves the score as the map's record, which the result window shows.
 /// </summary>
 [Collection("Game")]
 public class EndlessTests
@@ -77,6 +77,7 @@ public class EndlessTests
         Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
         Assert.True(GameManager.playData.endlessScore > 0);
         Assert.Equal(GameManager.playData.endlessScore, DataManager.GetEndlessHighscore(MapTypes.forest));
+        Assert.Equal(GameManager.playData.endlessScore.ToString(), UI.GameOverWindow.instance.bestScoreAmount.text);
         Assert.Empty(Host.errors);
     }
 }

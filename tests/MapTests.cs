@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Job 3: the world map builds the level buttons of the unlocked worlds from the save, and a tap
-/// plays the level or opens the boss, challenge or full-version window.
+/// plays the level or opens the boss, challenge or full-version window; Back leads to the main menu.
 /// </summary>
 [Collection("Game")]
 public class MapTests
@@ -55,6 +55,9 @@ public class MapTests
         Assert.True(Level(14).flagLocked.enabled && !Level(14).button.interactable);
         Assert.True(Level(15).midLevelIcon.enabled);
         Assert.True(Level(20).endLevelIcon.enabled);
+
+        Assert.True(Host.Click(UI.MapMenu.instance.backButton));
+        Game.RunUntilScene(GameScenes.mainMenu);
         Assert.Empty(Host.errors);
     }
 
