@@ -20,14 +20,12 @@ namespace UnityEngine.Advertisements
 		// Placement ids; null and "" both mean the default placement.
 		static readonly Dictionary<string, ShowResult> ready = new Dictionary<string, ShowResult>();
 
-		internal static bool isInitialized { get; private set; }
-
 		// True only while an ad's result is being handed back.
 		public static bool isShowing { get; private set; }
 
+		// Nothing to set up: an ad is ready only once a test's own call makes it ready.
 		public static void Initialize(string gameId, bool testMode)
 		{
-			isInitialized = true;
 		}
 
 		public static bool IsReady(string placementId)
@@ -67,7 +65,6 @@ namespace UnityEngine.Advertisements
 		{
 			ready.Clear();
 			isShowing = false;
-			isInitialized = false;
 		}
 	}
 }

@@ -114,9 +114,6 @@ namespace UnityEngine
 		public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public readonly Dictionary<string, int> integers = new Dictionary<string, int>();
 
-		// The state last played on layer 0 (null before any).
-		public string currentState => layerStates.TryGetValue(0, out var s) ? s : null;
-
 		public float speed {
 			get => m_Speed;
 			set => m_Speed = value;

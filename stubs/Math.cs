@@ -102,8 +102,6 @@ namespace UnityEngine
 
 		internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
-		internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-
 		internal static Vector3 Abs(Vector3 a) => new Vector3(Math.Abs(a.x), Math.Abs(a.y), Math.Abs(a.z));
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -346,13 +344,10 @@ namespace UnityEngine
 		public override string ToString() => string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", xMin, yMin, w, h);
 	}
 
+	// Nothing reads a mask back, so it keeps none.
 	public struct LayerMask
 	{
-		int mask;
-
-		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
-
-		internal int value => mask;
+		public static implicit operator LayerMask(int intVal) => new LayerMask();
 	}
 
 	public static class Mathf
@@ -420,11 +415,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-
-		public static void InitState(int seed)
-		{
-			rng = new System.Random(seed);
-		}
 
 		// Both ends included.
 		public static float Range(float minInclusive, float maxInclusive)

@@ -107,7 +107,7 @@ namespace UnityEngine
 
 	// A camera looking down +z from its transform's position onto a 1920×1080 pixel screen: a
 	// perspective one (vertical fieldOfView) or, when the host sets orthographic, an orthographic one
-	// (orthographicSize = half the view's height). The point conversions are exact inverses.
+	// (half the view's height: 5 units). The point conversions are exact inverses.
 	public class Camera : Behaviour
 	{
 		[SerializeField] float m_Aspect = Screen.width / Screen.height;
@@ -141,11 +141,6 @@ namespace UnityEngine
 		public bool orthographic {
 			get => m_Orthographic;
 			set => m_Orthographic = value;
-		}
-
-		public float orthographicSize {
-			get => m_OrthographicSize;
-			set => m_OrthographicSize = value;
 		}
 
 		// Half the view's height at distance d in front of the camera.

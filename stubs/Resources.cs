@@ -15,14 +15,12 @@ namespace UnityEngine
 		{
 		}
 
-		public TextAsset(string text)
+		internal TextAsset(string text)
 		{
-			content = text ?? "";
+			content = text;
 		}
 
 		public string text => content;
-
-		public override string ToString() => content;
 	}
 
 	public static class Resources
@@ -90,9 +88,6 @@ namespace UnityEngine
 			} else {
 				result = (Object)Activator.CreateInstance(type, true);
 				result.name = LastSegment(path);
-				if (result is AudioClip clip) {
-					clip.length = 1;
-				}
 			}
 			cache[key] = result;
 			return result;

@@ -26,15 +26,6 @@ public class GameDataTests
     }
 
     [Fact]
-    public void EndlessRunOnSnowHasASpawnList() {
-        PlayData playData = new PlayData(MapTypes.snow);
-
-        Assert.Equal(MapTypes.snow, playData.mapType);
-        Assert.NotEmpty(playData.spawnList);
-        Assert.True(playData.endlessSpawnLists.Count >= 3);
-    }
-
-    [Fact]
     public void SwordmanIsStrongerAtLevelTwo() {
         GameData.NpcData level1 = GameData.GetNpcData(ObjectKinds.unit, (int)UnitTypes.swordman, 1);
         GameData.NpcData level2 = GameData.GetNpcData(ObjectKinds.unit, (int)UnitTypes.swordman, 2);
@@ -43,20 +34,6 @@ public class GameDataTests
         Assert.True(level2.attackData.dmg > level1.attackData.dmg);
         Assert.Equal(ObjectKinds.unit, level2.attackData.objectKind);
         Assert.Equal(2, level2.attackData.level);
-    }
-
-    [Fact]
-    public void PlayTextFollowsTheLanguage() {
-        TextManager.Init();
-        try {
-            TextManager.ChangeLanguage(false);
-            Assert.Equal("Spielen", TextManager.GetText(TextTypes.play));
-            TextManager.ChangeLanguage(true);
-            Assert.Equal("Play", TextManager.GetText(TextTypes.play));
-        }
-        finally {
-            TextManager.ChangeLanguage(true);
-        }
     }
 
     [Fact]

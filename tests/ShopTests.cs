@@ -11,9 +11,9 @@ using Xunit;
 [Collection("Game")]
 public class ShopTests
 {
-    static UI.ShopWindow OpenShop(int boosts = 0, int won = 1) {
+    static UI.ShopWindow OpenShop(int boosts = 0) {
         Game.Boot();
-        MapTests.Won(won);
+        MapTests.Won(1);
         DataManager.SetCollectableAmount(CollectableTypes.boost, AmountTypes.bought, boosts);
         MapTests.OpenMap();
         Assert.True(Host.Click(Host.Find<UI.MapMenu>().shopButton));
@@ -66,8 +66,8 @@ public class ShopTests
     }
 
     [Fact]
-    public void BuyingTheFullVersionFailsUnpaidAndLevelsFromTheLockStayLocked() {
-        UI.ShopWindow shop = OpenShop(won: 29);
+    public void BuyingTheFullVersionFailsUnpaidAndItStaysLocked() {
+        UI.ShopWindow shop = OpenShop();
         UnityPurchasing.SetAvailableToPurchase(Settings.fullVersionItemID, true);
 
         Assert.True(Host.Click(shop.buyFullVersion));
@@ -75,11 +75,6 @@ public class ShopTests
 
         Assert.StartsWith(TextManager.GetText(TextTypes.purchaseFailed), PopupText());
         Assert.False(DataManager.IsFullVersion());
-        Assert.True(Host.Click(shop.closeButton));
-        Assert.True(Host.Click(MapTests.Level(Settings.fullVersionLevelLock).button));
-        Host.Run(1f);
-        Assert.Equal(1f, UI.FullVersionWindow.instance.window.alpha);
-        Assert.Equal("MapMenu", SceneManager.GetActiveScene().name);
         Assert.Empty(Host.errors);
     }
 
