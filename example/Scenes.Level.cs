@@ -34,8 +34,7 @@ public static partial class Scenes
         };
         UI.SelectWindow boost = select.selectViews[3].selectWindow;
         boost.boostDescription = Label("BoostDescription", boost.transform);
-        boost.boostUseButton = Button("BoostUse", boost.transform);
-        boost.boostUseText = Label("Text", boost.boostUseButton.transform);
+        (boost.boostUseButton, boost.boostUseText) = LabelledButton("BoostUse", boost.transform);
         select.nextButton = Button("Next", s);
         select.nextArrow = Image("Arrow", select.nextButton.transform);
         select.backButton = Button("Back", s);

@@ -13,8 +13,7 @@ public static partial class Scenes
         menu.canvas = canvas;
         menu.canvasScaler = canvas.GetComponent<CanvasScaler>();
         menu.canvasMenu = menu.transform;
-        menu.playButton = Button("PlayButton", menu.transform);
-        menu.playButtonText = Label("Text", menu.playButton.transform);
+        (menu.playButton, menu.playButtonText) = LabelledButton("PlayButton", menu.transform);
         menu.infoButton = Button("InfoButton", menu.transform);
 
         UI.Main main = Add<UI.Main>("Main", canvas.transform);
@@ -25,10 +24,8 @@ public static partial class Scenes
         SettingsWindow(canvas.transform);
 
         UI.InfoWindow info = Window<UI.InfoWindow>("InfoWindow", canvas.transform);
-        info.supportButton = Button("SupportButton", info.transform);
-        info.supportButtonText = Label("Text", info.supportButton.transform);
-        info.privacyButton = Button("PrivacyButton", info.transform);
-        info.privacyButtonText = Label("Text", info.privacyButton.transform);
+        (info.supportButton, info.supportButtonText) = LabelledButton("SupportButton", info.transform);
+        (info.privacyButton, info.privacyButtonText) = LabelledButton("PrivacyButton", info.transform);
     }
 
     /// <summary>
