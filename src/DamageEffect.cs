@@ -79,6 +79,8 @@ public class DamageEffect : MonoBehaviour
         if (animator != null)
         {
             animator.Play("spawn");
+            // The state info still describes the previous state until the Animator is updated.
+            animator.Update(0f);
             // The lifetime comes from the spawn state length. Without an Animator the effect is
             // removed after 0.1 s.
             maxTimer = animator.GetCurrentAnimatorStateInfo(0).length;

@@ -268,14 +268,15 @@ public class Enemy : Npc
 				if(sizeAmount <= dropAmount)
 				{
 					float xOffset = DropPosOffset(directionDistance, pos, out directionDistance);
+					Vector2 packPos = pos;
 					
 					for(int i=0; i < sizeAmount; i++)
 					{
 						// The offsets build on each other within a pack, so each following diamond
-						// is placed further down and to the left.
-						pos.y -= i * 0.35f;
-						pos.x -= i * 0.15f;
-						ObjectPool.SpawnCollectable(CollectableTypes.diamond, pos, xOffset, spriteOrder);
+						// is placed further down and to the left; each pack starts at pos.
+						packPos.y -= i * 0.35f;
+						packPos.x -= i * 0.15f;
+						ObjectPool.SpawnCollectable(CollectableTypes.diamond, packPos, xOffset, spriteOrder);
 					}
 
 					dropAmount -= sizeAmount;

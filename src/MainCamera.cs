@@ -88,8 +88,8 @@ public class MainCamera : MonoBehaviour
         thisTransform.position = new Vector3(0, Settings.defaultCameraPos.y, Settings.defaultCameraPos.z);
                 
         // x of the top-right corner at depth 570. The camera is at x 0 at this point, so this x is
-        // half the visible width, and later code multiplies it by 0.5 again.
-        screenWidth = thisCamera.ViewportToWorldPoint(new Vector3(1f, 1f, 570f)).x;
+        // half the visible width, and twice it is the width.
+        screenWidth = thisCamera.ViewportToWorldPoint(new Vector3(1f, 1f, 570f)).x * 2f;
     }
 
     //スタート位置に移動

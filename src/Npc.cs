@@ -1031,12 +1031,16 @@ public class Npc : MonoBehaviour {
 		attacking = false;
 		attackAllowed = true;
 		character.Reset();
-		// Overlays are cleared only when afflictions are present, and the dictionary is emptied so
-		// a reused NPC starts clean.
+		// Overlays are cleared only when afflictions are present, and the dictionaries are emptied
+		// and the effects go back to the pool, so a reused NPC starts clean.
 		if(afflictions.Count > 0){
 			character.RemoveMaterialOverlay();
 		}
 		afflictions.Clear();
+		foreach(AfflictionEffect effect in afflictionsEffect.Values){
+			effect.Remove();
+		}
+		afflictionsEffect.Clear();
 	}
 
 	public void NewActionState(ActionStates newState){

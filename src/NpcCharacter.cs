@@ -316,10 +316,13 @@ public class NpcCharacter : MonoBehaviour
                 {
                     if (tmpAnim.events.Length > 0 && tmpAnim.events[0] != null)
                     {
-                        var animEvent = tmpAnim.events[0];
+                        var animEvents = tmpAnim.events;
+                        var animEvent = animEvents[0];
                         // Clips are shared assets, so the event is moved earlier by 0.1 seconds
-                        // only once per clip, tracked through modifiedClips.
+                        // only once per clip, tracked through modifiedClips. events gives a copy,
+                        // so the changed events are written back.
                         animEvent.time -= 0.1f;
+                        tmpAnim.events = animEvents;
 
                         if (animEvent.functionName == "MeleeAttack")
                         {
@@ -508,11 +511,14 @@ public class NpcCharacter : MonoBehaviour
                                                     moveTime);
             thisTransform.localPosition = Vector2.Lerp(startPos, targetPos, moveTime);
 
-            // At speed 10 the animation ends after about 0.1 seconds; the last step can stop short
-            // of the exact target.
+            // At speed 10 the animation ends after about 0.1 seconds; the target is set exactly
+            // after the last step.
             moveTime += speed * Time.deltaTime;
             yield return null;
         }
+
+        thisTransform.localScale = new Vector2(Mathf.Abs(targetScale.x) * npcParent.moveDirection.x, targetScale.y);
+        thisTransform.localPosition = targetPos;
     }
 
     public void Reset()

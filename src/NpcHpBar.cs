@@ -30,6 +30,7 @@ public class NpcHpBar : MonoBehaviour
     /// </summary>
     public static NpcHpBar Create(Npc npcParent)
     {
+        instance = null;
         if (npcParent.objectKind == ObjectKinds.player)
         {
             playerBar = UI.PlayerHpBar.instance;
@@ -93,8 +94,7 @@ public class NpcHpBar : MonoBehaviour
 
     private Transform FindNpcHead()
     {
-        // With || the first true test passes, so a missing npc is not caught here.
-        if (npc != null || npc.character != null || npc.character != null || npc.character.thisTransform != null)
+        if (npc != null && npc.character != null && npc.character.thisTransform != null)
         {
             Transform[] children = npc.character.thisTransform.GetComponentsInChildren<Transform>();
             foreach (var child in children)

@@ -67,8 +67,7 @@ public class ObjectPool : MonoBehaviour
 
 	public static Transform SpawnSimple(ObjectKinds kind, int type, Vector3 pos = new Vector3())
 	{
-		// The pool is read with ObjectKinds.skill whatever kind is passed in.
-		var trans = GetTransFromPool(ObjectKinds.skill, type);
+		var trans = GetTransFromPool(kind, type);
 		if (trans != null)
 		{
 			trans.position = pos;

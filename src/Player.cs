@@ -438,7 +438,7 @@ public class Player : Npc
         }
 
         // Loop remaining shots
-        while (count < Settings.spreadFireBoltAmount - 1)
+        while (count < Settings.spreadFireBoltAmount)
         {
             // A random point between 80% and 100% of attack range ahead of the player, 0.5 to 3.5
             // units above the bottom of the collider.
@@ -825,9 +825,8 @@ public class Player : Npc
     {
         if (instance != null)
         {
-            // Destroy(instance) removes only the Player component, not its GameObject, before a
-            // new one is created.
-            Destroy(instance);
+            // The old player's GameObject is removed before a new one is created.
+            Destroy(instance.gameObject);
             Helper.LogWarning("Already 1 Player in scene!");
         }
 

@@ -134,8 +134,8 @@ public class PlayerBase : MonoBehaviour
 		if(instance.invulAffliction != null){
 			instance.invulAffliction.Show(0);	
 		}
-		// Invoke restarts nothing: a second call before the first ends schedules another end, and
-		// the earlier one will clear invulnerability sooner.
+		// A second call before the first ends replaces the scheduled end, so the new duration counts.
+		instance.CancelInvoke(nameof(InvulnerableEnd));
 		instance.Invoke(nameof(InvulnerableEnd), duration);
 	} private void InvulnerableEnd(){
 		invulnerable = false;

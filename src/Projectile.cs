@@ -51,6 +51,7 @@ public class Projectile : MonoBehaviour
 	
 	private bool changedSpriteOrder                  { get; set; }
 	private bool waitingForInit                      { get; set; }
+	private bool waitingBlankShot                    { get; set; }
 	private int targetSortLayer                      { get; set; }
 	private bool hitsGround                          { get; set; }
 
@@ -72,6 +73,7 @@ public class Projectile : MonoBehaviour
 			// Expects the first child to be the graphic that gets rotated in flight.
 			thisGraphic = thisTransform.GetChild(0);
 			spriteRenderers = thisTransform.GetComponentsInChildren<SpriteRenderer>();
+			SetBounds();
 			if((renderers = thisTransform.GetComponentsInChildren<Renderer>()) != null){
 				foreach(Renderer render in renderers){
 					spriteOrder.Add(render.sortingOrder);
@@ -126,7 +128,7 @@ public class Projectile : MonoBehaviour
 		}
 		
 		waitingForInit = false;
-		Shoot(npc, attackData);
+		Shoot(npc, attackData, targetNpc, waitingBlankShot, targetPos);
 		yield return null;
 	}
 	
@@ -152,6 +154,8 @@ public class Projectile : MonoBehaviour
 		// A shot requested before Init has finished is stored and replayed by WaitForInit; only
 		// one waiting coroutine is started.
 		if(!init){
+			waitingBlankShot = blankShot;
+			targetPos = blankPos;
 			if(!waitingForInit){
 				waitingForInit = true;
 				StartCoroutine(WaitForInit());
@@ -190,6 +194,7 @@ public class Projectile : MonoBehaviour
 		changedSpriteOrder = false;
 		
 		moveTime = 0f;
+		curveSpeedFactor = 0f;
 		startPos = thisTransform.position;
 		moveDirection = GetMoveDirection();
 		targetDistance = Vector2.Distance(startPos, GetTargetPos());

@@ -167,7 +167,9 @@ public class Skill : MonoBehaviour {
         }
 
         // Remove Skill
-        animator.Play("idle");
+        if (animator != null) {
+            animator.Play("idle");
+        }
 
         Remove();
     }
@@ -221,7 +223,9 @@ public class Skill : MonoBehaviour {
         yield return new WaitForSeconds(2f);
 
         // Remove Skill
-        animator.Play("idle");
+        if (animator != null) {
+            animator.Play("idle");
+        }
 
         Remove();
     }

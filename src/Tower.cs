@@ -65,9 +65,9 @@ public class Tower : Npc {
     }
 
     public void DefaultDirection() {
-        // Turns back to right only when idle, not attacking and without a target.
+        // Turns back to the default direction only when idle, not attacking and without a target.
         if (personDirection != defaultDirection && !attacking && targetNpc == null && actionState == ActionStates.idle) {
-            ChangeDirection(Direction.right);
+            ChangeDirection(defaultDirection);
         }
     }
 

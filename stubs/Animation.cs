@@ -29,8 +29,16 @@ namespace UnityEngine
 		// Seconds; settable by the host.
 		public float length { get; set; } = 1;
 
-		// A new array holding the clip's events.
-		public AnimationEvent[] events => eventList.ToArray();
+		// Get: a new array holding the clip's events; set: the clip's events become these.
+		public AnimationEvent[] events {
+			get => eventList.ToArray();
+			set {
+				eventList.Clear();
+				foreach (var evt in value ?? new AnimationEvent[0]) {
+					AddEvent(evt);
+				}
+			}
+		}
 
 		public void AddEvent(AnimationEvent evt)
 		{
@@ -169,6 +177,11 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) => floats[name] = value;
 
 		public void SetInteger(string name, int value) => integers[name] = value;
+
+		// A state played here applies at once and no clip plays, so there is nothing to advance.
+		public void Update(float deltaTime)
+		{
+		}
 
 		// length: that of the controller's clip named as the layer's state, else 1 second.
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

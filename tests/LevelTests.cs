@@ -126,6 +126,9 @@ public class LevelTests
         Assert.NotNull(Player.instance);
         Assert.True(Player.GetPos().x > Settings.playerStartPos.x + 3);
         Assert.Equal(GameManager.playData.enemiesAmount, UI.ProgressTimer.instance.slider.value);
+        // The screen's sides are the camera's view edges.
+        Assert.Equal(MainCamera.thisCamera.ViewportToWorldPoint(new Vector3(0f, 1f, 570f)).x, MainCamera.LeftSidePos(), 3);
+        Assert.Equal(MainCamera.thisCamera.ViewportToWorldPoint(new Vector3(1f, 1f, 570f)).x, MainCamera.RightSidePos(), 3);
         Assert.Empty(Host.errors);
     }
 
@@ -261,6 +264,37 @@ public class LevelTests
 
         Assert.Equal(ActionStates.dead, enemy.actionState);
         Assert.Equal(1, GameManager.playData.enemiesKilled);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void AnEnemyKilledWhileAfflictedGivesTheEffectBackToThePool() {
+        Play.Level1();
+        Npc enemy = Play.FirstEnemy(5f);
+        enemy.AddAffliction(1f, EffectTypes.fire, 30f);
+        List<Transform> effectsOut = ObjectPool.objectListTable[ObjectKinds.afflictionEffect][(int)EffectTypes.fire];
+        Assert.Single(effectsOut);
+
+        enemy.TakeDamage(new GameData.AttackData { dmg = enemy.stats.hp, objectKind = ObjectKinds.unit });
+
+        Assert.True(Host.RunUntil(() => !GameManager.npcActive.Contains(enemy), 5f));
+        Assert.Empty(effectsOut);
+        // A simple spawn takes from the pool of the kind it is asked for.
+        Transform gold = ObjectPool.SpawnSimple(ObjectKinds.collectable, (int)CollectableTypes.gold);
+        Assert.True(GameManager.collectableTable.ContainsKey(gold));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void WithoutTheLevelsHpBarANewNpcGetsNoneAndABarWithoutNpcStillInits() {
+        Play.Level1();
+        NpcHpBar prefab = PrefabManager.level.hpBar;
+        PrefabManager.level.hpBar = null;
+
+        GameObject farmer = ObjectPool.PrepareObject(ObjectKinds.unit, (int)UnitTypes.farmer)[0];
+
+        Assert.Null(GameManager.npcTable[farmer.transform].hpBar);
+        UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity).Init(ObjectKinds.enemy);
         Assert.Empty(Host.errors);
     }
 
