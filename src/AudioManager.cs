@@ -333,11 +333,14 @@ public class AudioManager : MonoBehaviour
                 }
             }
 
-            // This runs even when the music was already playing, so a repeated call for level
-            // music starts a second ambient loop. Only the latest handle is kept, so StopMusic can
-            // stop only that one.
+            // This runs even when the music was already playing; a running ambient loop is stopped
+            // first, so only one loop plays and StopMusic can stop it.
             if (music.musicType == MusicTypes.level)
             {
+                if (instance.ambienteSounds != null)
+                {
+                    instance.StopCoroutine(instance.ambienteSounds);
+                }
                 instance.ambienteSounds = instance.StartCoroutine(instance.PlayAmbienteSounds());
             }
         }
@@ -365,14 +368,13 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Volume rises from 0 by 0.2 of full volume per second. With AdjustVolume 0 this takes about
-    /// 5s, not the 1s that fadeTime suggests. The final assignment removes any overshoot from the
-    /// last step.
+    /// Volume rises from 0 to full volume over fadeTime, 1s. The final assignment removes any
+    /// overshoot from the last step.
     /// </summary>
     private IEnumerator MusicFadeIn(AudioLibrary.MusicCollection musicData)
     {
         musicData.audioSource.volume = 0;
-        float startVolume = 0.2f;
+        float startVolume = 0f;
         float adjustedVolume = startVolume;
         float targetVolume = 1 + musicData.AdjustVolume;
         float fadeTime = 1f;
@@ -381,7 +383,7 @@ public class AudioManager : MonoBehaviour
 
         while (adjustedVolume < targetVolume)
         {
-            adjustedVolume += startVolume * Time.deltaTime / fadeTime;
+            adjustedVolume += targetVolume * Time.deltaTime / fadeTime;
             musicData.audioSource.volume = adjustedVolume;
             yield return null;
         }
@@ -597,11 +599,11 @@ public class AudioManager : MonoBehaviour
                 collection.lastPlayTime = Time.time;
             }
 
-            // recentlyPlayed is capped at the clip count, so with N clips the last N picks are
-            // avoided where possible. With one clip the list holds a single entry and index 0 is
-            // always chosen.
+            // recentlyPlayed is capped at one less than the clip count, so with N clips the last
+            // N-1 picks are avoided and the clip just played does not repeat. With one clip the
+            // list holds a single entry and index 0 is always chosen.
             collection.recentlyPlayed.Add(clipIndex);
-            if (collection.recentlyPlayed.Count > collection.soundClips.Length)
+            if (collection.recentlyPlayed.Count > Mathf.Max(collection.soundClips.Length - 1, 1))
             {
                 collection.recentlyPlayed.RemoveAt(0);
             }

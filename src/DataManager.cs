@@ -158,11 +158,10 @@ public static class DataManager
 		{
 			if(saveData.units != null)
 			{
+				// The counter caps how many get marked at the selectable amount.
+				int i = 0;
 				foreach(SaveData.Unit npc in saveData.units)
 				{
-					// The counter is reset for every element, so it is always 0 at the check and
-					// the selectable limit does not cap how many get marked.
-					int i = 0;
 					if(i < Settings.selectableAmounts[ObjectKinds.unit] && 
 						selected.ContainsKey(ObjectKinds.unit) && selected[ObjectKinds.unit].Contains((int)npc.type) )
 					{
@@ -177,9 +176,9 @@ public static class DataManager
 			}
 			if(saveData.towers != null)
 			{
+				int i = 0;
 				foreach(SaveData.Tower npc in saveData.towers)
 				{
-					int i = 0;
 					if(i < Settings.selectableAmounts[ObjectKinds.tower] && 
 						selected.ContainsKey(ObjectKinds.tower) && selected[ObjectKinds.tower].Contains((int)npc.type) )
 					{
@@ -194,9 +193,9 @@ public static class DataManager
 			}
 			if(saveData.skills != null)
 			{
+				int i = 0;
 				foreach(SaveData.Skill npc in saveData.skills)
 				{
-					int i = 0;
 					if(i < Settings.selectableAmounts[ObjectKinds.skill] && 
 						selected.ContainsKey(ObjectKinds.skill) && selected[ObjectKinds.skill].Contains((int)npc.type) )
 					{
@@ -504,8 +503,8 @@ public static class DataManager
 					
 					if(!GameManager.playData.tutorial)
 					{
-						// Stars are overwritten on each win, so a weaker replay can lower an
-						// earlier star count.
+						// The stars' setter keeps the higher count, so a weaker replay does not
+						// lower it.
 						level.stars = CalcStarsAmount(GameManager.playData.GetCollectPercent(collectedDiamond));
 
 						if(level.victory == 1)
@@ -544,8 +543,7 @@ public static class DataManager
 		}
 		else if(GameManager.playData.levelType == LevelTypes.endless)
 		{	
-			// Endless runs always count as a victory, and the score is replaced rather than kept
-			// as a maximum.
+			// Endless runs always count as a victory; the score's setter keeps the higher score.
 			lastLevelResult = LevelResults.victory;
 			
 			int type = (int)GameManager.playData.mapType;

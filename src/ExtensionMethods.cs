@@ -495,12 +495,9 @@ public static class ExtensionMethods
     /// <returns></returns>
     public static bool TryGetFloat < TKey > (this Dictionary < TKey, object > data, TKey key, out float val)
     {
-        // The value goes through Convert.ToInt32, so fractions are rounded to whole numbers before
-        // widening to float. For example, 2.6 gives 3.0 and 2.5 gives 2.0, since Convert rounds
-        // halves to even.
-        if(TryGetInt (data, key, out int intValue))
+        if(TryGetDouble (data, key, out float floatValue))
         {
-            val = intValue;
+            val = floatValue;
             return true;
         }
 
@@ -627,11 +624,9 @@ public static class ExtensionMethods
     /// <returns></returns>
     public static float TryGetFloat < TKey > (this Dictionary < TKey, object > data, TKey key, float defaultVal)
     {
-        // This rounds to a whole number in the same way as the out overload, so 7.8 stored in the
-        // data returns 8.0, not 7.8.
-        if(TryGetInt (data, key, out int intValue))
+        if(TryGetDouble (data, key, out float floatValue))
         {
-            return intValue;
+            return floatValue;
         }
 
         return defaultVal;
@@ -649,6 +644,11 @@ public static class ExtensionMethods
     {
         try
         {
+            if(list.Contains (val))
+            {
+                Helper.LogWarning ("List already contains value: " + val);
+                return false;
+            }
             list.Add (val);
             return true;
         }
@@ -754,8 +754,11 @@ public static class ExtensionMethods
     {
         try
         {
-            list.Remove (val);
-            return true;
+            if(list.Remove (val))
+            {
+                return true;
+            }
+            Helper.LogWarning ("List does not contain value: " + val);
         }
         catch(Exception)
         {
@@ -778,8 +781,11 @@ public static class ExtensionMethods
     {
         try
         {
-            dict.Remove (key);
-            return true;
+            if(dict.Remove (key))
+            {
+                return true;
+            }
+            Helper.LogWarning ("Dict does not contain key: " + key);
         }
         catch(Exception)
         {

@@ -432,7 +432,7 @@ public class GameManager : MonoBehaviour {
                 // 0.5, prespawntime 10, 4 s passed gives 3 units.
                 enemy.thisTransform.position = new Vector3(Mathf.Max(enemy.thisTransform.position.x - enemy.stats.speed * ( Settings.prespawntime - (spawnTimePassed) ),  Player.GetPos().x + 15), enemy.thisTransform.position.y, enemy.thisTransform.position.z);
                 // Shifts the protection window back by the same skipped time.
-                enemy.enemyController.protectionTimeStamp -= Settings.prespawntime;
+                enemy.enemyController.protectionTimeStamp -= Settings.prespawntime - spawnTimePassed;
             }
             playData.spawnCount++;
         }

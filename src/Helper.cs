@@ -98,12 +98,11 @@ public class Helper : MonoBehaviour
         if (string.IsNullOrEmpty (s)) {
             return string.Empty;
         }
-        // Finds the last capital letter and keeps everything up to and including it, e.g.
-        // "fireTower" gives "fireT". If the capital is at index 0 or is the final character, the
-        // result is empty.
+        // Finds the last capital letter and keeps everything before it, e.g. "fireTower" gives
+        // "fire". If the capital is at index 0 or is the final character, the result is empty.
         int num = Array.FindLastIndex<char> (s.ToCharArray (), char.IsUpper);
         if (num > 0 && s.Length > num + 1) {
-            return s.Substring (0, num + 1);
+            return s.Substring (0, num);
         }
         return string.Empty;
     }

@@ -179,9 +179,9 @@ public class PlayData
 
 		if (collected > 0 && totalDrop > 0)
 		{
-			// Integer division truncates before rounding, e.g. 7 of 9 gives 700 / 9 = 77. Values
-			// above totalDrop give more than 100.
-			percent = Mathf.RoundToInt(100 * collected / totalDrop);
+			// Rounded to the nearest percent, e.g. 7 of 9 gives 78. Values above totalDrop give
+			// more than 100.
+			percent = Mathf.RoundToInt(100f * collected / totalDrop);
 		}
 
 		return percent;

@@ -7,7 +7,8 @@ using Xunit;
 /// <summary>
 /// Job 7: the endless window lists every map, locked until its world is won, and plays an
 /// endless run on an unlocked one; waves follow one another, kills and seconds score, the
-/// defeat that ends the run saves the score as the map's record, which the result window shows.
+/// defeat that ends the run saves the score as the map's record unless it is lower, which the
+/// result window shows.
 /// </summary>
 [Collection("Game")]
 public class EndlessTests
@@ -78,6 +79,20 @@ public class EndlessTests
         Assert.True(GameManager.playData.endlessScore > 0);
         Assert.Equal(GameManager.playData.endlessScore, DataManager.GetEndlessHighscore(MapTypes.forest));
         Assert.Equal(GameManager.playData.endlessScore.ToString(), UI.GameOverWindow.instance.bestScoreAmount.text);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void ALowerScoreKeepsTheRecord() {
+        RunForest();
+        DataManager.saveData.endlessLevels.GetValue(MapTypes.forest).score = 100000;
+
+        Play.DestroyBase(Play.FirstEnemy());
+
+        Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
+        System.Console.WriteLine("DBG " + DataManager.GetEndlessHighscore(MapTypes.forest) + " " + GameManager.playData.endlessScore + " " + GameManager.playData.levelType);
+        Assert.Equal(100000, DataManager.GetEndlessHighscore(MapTypes.forest));
+        Assert.Equal("100000", UI.GameOverWindow.instance.bestScoreAmount.text);
         Assert.Empty(Host.errors);
     }
 }

@@ -130,4 +130,18 @@ public class GameDataTests
             Assert.IsType<string>(rows[key.ToString()]["german"]);
         }
     }
+
+    [Fact]
+    public void TheRowAndListHelpersKeepFractionsAndRefuseRepeats() {
+        Dictionary<string, object> row = new Dictionary<string, object> { { "atkSpeed", "1.5" } };
+        Assert.True(row.TryGetFloat("atkSpeed", out float speed));
+        Assert.Equal(1.5f, speed);
+        Assert.Equal(1.5f, row.TryGetFloat("atkSpeed", 0f));
+
+        List<int> list = new List<int> { 1 };
+        Assert.False(list.TryAdd(1));
+        Assert.Single(list);
+
+        Assert.Equal("fire", Helper.RemoveLastWord("fireTower"));
+    }
 }

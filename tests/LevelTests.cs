@@ -126,6 +126,9 @@ public class LevelTests
         Assert.NotNull(Player.instance);
         Assert.True(Player.GetPos().x > Settings.playerStartPos.x + 3);
         Assert.Equal(GameManager.playData.enemiesAmount, UI.ProgressTimer.instance.slider.value);
+        // The first enemy is prespawned: its protection starts earlier by the skipped spawn time.
+        float skipped = Settings.prespawntime - GameManager.playData.spawnList[0].time;
+        Assert.Equal(GameManager.playData.startTime - skipped, Play.Active(ObjectKinds.enemy)[0].enemyController.protectionTimeStamp, 3);
         // The screen's sides are the camera's view edges.
         Assert.Equal(MainCamera.thisCamera.ViewportToWorldPoint(new Vector3(0f, 1f, 570f)).x, MainCamera.LeftSidePos(), 3);
         Assert.Equal(MainCamera.thisCamera.ViewportToWorldPoint(new Vector3(1f, 1f, 570f)).x, MainCamera.RightSidePos(), 3);
