@@ -42,6 +42,11 @@ namespace UnityEngine.Events
 			}
 		}
 
+		public void RemoveListener(UnityAction<T0> call)
+		{
+			listeners.Remove(call);
+		}
+
 		public void Invoke(T0 arg0)
 		{
 			foreach (var l in listeners.ToArray()) {

@@ -106,6 +106,11 @@ namespace UnityEngine.UI
 				m_OnValueChanged.Invoke(value);
 			}
 		}
+
+		public void SetIsOnWithoutNotify(bool value)
+		{
+			m_IsOn = value;
+		}
 	}
 
 	public class Slider : Selectable

@@ -302,7 +302,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void TheTutorialShowsItsFirstStep() {
+    public void TheTutorialLeadsThroughItsStepsToVictory() {
         Game.Boot();
         GameManager.PlayLevel(0);
 
@@ -310,6 +310,21 @@ public class LevelTests
         Assert.Equal(TextManager.GetText(TextTypes.tutorial1), UI.LevelTutorial.instance.tutorialPopup.message.text);
         Assert.Equal(GameStates.running, GameManager.gameState);
         Assert.Equal(0f, Play.Window(ObjectKinds.unit).window.alpha);
+        // A key press closes the first popup.
+        Input.SetKey(KeyCode.RightArrow, true);
+        Host.Run(0.05f);
+        Input.SetKey(KeyCode.RightArrow, false);
+
+        Assert.True(Play.RunWithHits(() => UI.LevelTutorial.instance.tutorialPopup.window.alpha == 1f && GameManager.playData.enemiesKilled == 13, 300f));
+        Assert.Equal(TextManager.GetText(TextTypes.tutorial2), UI.LevelTutorial.instance.tutorialPopup.message.text);
+        UI.GameButton farmer = UI.Level.instance.gameButtons[ObjectKinds.unit][0];
+        Assert.True(Host.Click(farmer.button));
+        // A unit bought while the tutorial waits on the last enemies.
+        Assert.True(Play.RunWithHits(() => Play.Active(ObjectKinds.enemy).Any(n => n.objectType == (int)EnemyTypes.zombieWarrior), 60f));
+        UI.EnergyButton.UpdateAmount(GameData.GetNpcData(ObjectKinds.unit, (int)UnitTypes.farmer, 1).energyCost);
+        Assert.True(Host.Click(farmer.button));
+
+        Assert.True(Play.RunWithHits(() => DataManager.GetVictoryAmount(0) == 1, 300f));
         Assert.Empty(Host.errors);
     }
 }

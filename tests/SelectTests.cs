@@ -38,6 +38,21 @@ public class SelectTests
     }
 
     [Fact]
+    public void ALockedUnitsButtonInitedAfterABoostStaysLocked() {
+        Play.Boot();
+        GameManager.PlayLevel(3);
+        Play.UntilSelect();
+        UI.SelectButton archer = Play.Window(ObjectKinds.unit).selectButtons.Single(b => b.objectType == (int)UnitTypes.archer);
+
+        archer.Init(ObjectKinds.boost, 0);
+        archer.Init(ObjectKinds.unit, (int)UnitTypes.archer);
+
+        Assert.False(archer.selectable);
+        Assert.Equal("???", archer.title.text);
+        Assert.False(Host.Click(archer.toggle));
+    }
+
+    [Fact]
     public void BackFromTheFirstWindowLoadsTheMap() {
         Play.Boot((ObjectKinds.unit, (int)UnitTypes.farmer));
         GameManager.PlayLevel(1);

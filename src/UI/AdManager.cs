@@ -48,6 +48,7 @@ namespace UI {
             // If no ad is ready, nothing is shown and no callback fires, so no reward is given.
             if (Advertisement.IsReady(zone)) {
                 Advertisement.Show(zone, options);
+                instance.StartCoroutine(instance.WaitForAd());
             }
         }
 

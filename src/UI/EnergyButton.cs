@@ -226,8 +226,7 @@ namespace UI
                 // Fill shows the empty part: 0 when full, 1 when empty.
                 buttonFill.fillAmount = Mathf.Clamp(1 - (amount / Settings.energyLimit[level]), 0, 1);
 
-                // At the last level no upgrade is offered, and full and the colour are no longer
-                // updated.
+                // At the last level no upgrade is offered; full and the colour are still updated.
                 if (level < (Settings.energyLimit.Length - 1))
                 {
                     if (amount >= Settings.energyUpgradeCost[level])
@@ -255,19 +254,19 @@ namespace UI
                             buttonGlow.enabled = false;
                         }
                     }
+                }
 
-                    if (amount >= Settings.energyLimit[level])
-                    {
-                        amountText.color = fullGoldColor;
+                if (amount >= Settings.energyLimit[level])
+                {
+                    amountText.color = fullGoldColor;
 
-                        full = true;
-                    }
-                    else
-                    {
-                        full = false;
+                    full = true;
+                }
+                else
+                {
+                    full = false;
 
-                        amountText.color = Color.white;
-                    }
+                    amountText.color = Color.white;
                 }
             }
             else

@@ -104,13 +104,13 @@ namespace UI
                     if (u != (int)UnitTypes.player && DataManager.GetLevel(ObjectKinds.unit, u) > 0)
                         unitPool.Add(u);
                 }
-                // Four random units are picked from those the player has levelled above zero.
-                for (int u = 0; u < 4; u++)
+                // Four random units, or as many as there are, are picked from those the player has
+                // levelled above zero.
+                for (int u = 0; u < 4 && unitPool.Count > 0; u++)
                 {
-                    // Random.Range with int arguments excludes the maximum, so the last entry in
-                    // the pool is never picked. Four picks are made, so the pool needs at least
-                    // five entries or the loop throws.
-                    int unitId = unitPool[Random.Range(0, unitPool.Count - 1)];
+                    // Random.Range with int arguments excludes the maximum, so any entry in the
+                    // pool can be picked.
+                    int unitId = unitPool[Random.Range(0, unitPool.Count)];
                     selectedFinal[ObjectKinds.unit].Add(unitId);
                     // Removing the pick keeps the four chosen units distinct.
                     unitPool.Remove(unitId);

@@ -260,8 +260,8 @@ namespace UI
             warrior.stats.attackData.dmg = 10;
 
             // Yields 0.1 s per living enemy. This is only a delay and does not wait for those
-            // enemies to die.
-            foreach (Npc npc in GameManager.npcActive)
+            // enemies to die. A copy is walked, since npcs come and go during the waits.
+            foreach (Npc npc in GameManager.npcActive.ToArray())
             {
                 if (npc.objectKind == ObjectKinds.enemy && npc.actionState != ActionStates.dead)
                 {

@@ -48,8 +48,7 @@ namespace UI
                 // and a lock icon.
                 level = DataManager.GetLevel(objectKind, objectType);
 
-                if (level > 0)
-                    selectable = true;
+                selectable = level > 0;
 
                 if (title != null)
                 {
@@ -75,8 +74,9 @@ namespace UI
 
                 if (toggle != null)
                 {
-                    // A listener is added on every Init, so calling Init again on one button makes
-                    // each click run SelectToggle more than once.
+                    // The listener is taken off first, so calling Init again on one button still
+                    // makes each click run SelectToggle once.
+                    toggle.onValueChanged.RemoveListener(SelectToggle);
                     toggle.onValueChanged.AddListener(SelectToggle);
                     toggle.interactable = true;
                 }
@@ -93,10 +93,13 @@ namespace UI
 
         private void SelectToggle(bool isOn)
         {
-            // Clicks are ignored while input is blocked, but the toggle's own isOn has already
-            // changed, so the toggle and frame can disagree.
+            // Clicks are ignored while input is blocked; the toggle's own isOn has already
+            // changed, so it is set back without notifying.
             if (!InputManager.clickAllowed)
+            {
+                toggle.SetIsOnWithoutNotify(!isOn);
                 return;
+            }
 
             Toggle(isOn);
             AudioManager.PlayCollection(1, AudioKinds.general);

@@ -389,6 +389,7 @@ namespace UI
             else
             {
                 currentSelectView.selectWindow.CloseWindow(); // clear CanvasGroup interactable and blockraycast
+                AllowNext(false); // the end runs once
                 StartCoroutine(EndSelectWindows()); // last active window
             }
         }

@@ -192,10 +192,11 @@ namespace UI {
 
     public void PauseGamePlay (bool pause) {
       // Freezing is delayed by 0.05 s of scaled time, which presumably lets the window's open
-      // transition start. A resume within that delay still lets PauseTime run afterwards.
+      // transition start. A resume within that delay cancels it.
       if (pause) this.Invoke ("PauseTime", 0.05f);
       else {
         // Resuming takes effect at once. It restores normal time speed, which is 1.
+        this.CancelInvoke ("PauseTime");
         Time.timeScale = 1f;
         AudioManager.MuteAllSound (false);
       }
