@@ -90,7 +90,6 @@ public class EndlessTests
         Play.DestroyBase(Play.FirstEnemy());
 
         Assert.True(Host.RunUntil(() => UI.GameOverWindow.instance.window.alpha == 1f, 10f));
-        System.Console.WriteLine("DBG " + DataManager.GetEndlessHighscore(MapTypes.forest) + " " + GameManager.playData.endlessScore + " " + GameManager.playData.levelType);
         Assert.Equal(100000, DataManager.GetEndlessHighscore(MapTypes.forest));
         Assert.Equal("100000", UI.GameOverWindow.instance.bestScoreAmount.text);
         Assert.Empty(Host.errors);
