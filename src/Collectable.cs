@@ -80,9 +80,9 @@ public class Collectable : MonoBehaviour
     {
         amount = dropAmount;
 
-        // The object stays on layer 1 until SpawnRoutine moves the sprite to layer 0 after its 0.5
-        // s wait.
-        Helper.SetLayer(thisTransform, 1);
+        // The object stays hidden until SpawnRoutine moves the sprite to the default layer after
+        // its 0.5 s wait.
+        Helper.SetLayer(thisTransform, (int)Layers.hidden);
 
         if (thisSprite != null)
         {
@@ -152,7 +152,7 @@ public class Collectable : MonoBehaviour
 
         if (thisSprite != null)
         {
-            Helper.SetLayer(thisSprite.transform, 0);
+            Helper.SetLayer(thisSprite.transform, (int)Layers.def);
         }
 
         // At a speed of 4 the arc takes about 0.25 s. The loop exits before moveTime reaches
@@ -364,7 +364,7 @@ public class Collectable : MonoBehaviour
 
                 thisSprite.transform.localScale = Vector3.Lerp(startScale, endScale, moveTime);
 
-                if (thisShadow != null && thisShadow.gameObject.layer == 0)
+                if (thisShadow != null && thisShadow.gameObject.layer == (int)Layers.def)
                 {
                     if (thisShadow.color.a > 0f)
                     {
@@ -387,14 +387,14 @@ public class Collectable : MonoBehaviour
 
         if (state)
         {
-            Helper.SetLayer(thisShadow.transform, 0);
+            Helper.SetLayer(thisShadow.transform, (int)Layers.def);
             // The alpha is restored here because an earlier fade left the shared colour at or near
             // zero.
             thisShadow.color = new Color(1, 1, 1, 1f);
         }
         else
         {
-            Helper.SetLayer(thisShadow.transform, 1);
+            Helper.SetLayer(thisShadow.transform, (int)Layers.hidden);
         }
     }
     private void Remove()

@@ -54,7 +54,7 @@ public class DamageEffect : MonoBehaviour
             }
         }
 
-        Helper.SetLayer(thisTransform, 1);
+        Helper.SetLayer(thisTransform, (int)Layers.hidden);
         GameManager.damageEffectTable.TryAdd(thisTransform, this);
         InitComplete();
     }
@@ -72,7 +72,7 @@ public class DamageEffect : MonoBehaviour
             SetMagicColor(npcAttacker);
         }
      
-        Helper.SetLayer(thisTransform, 0);
+        Helper.SetLayer(thisTransform, (int)Layers.def);
 
         float maxTimer = 0.1f;
 
@@ -186,7 +186,7 @@ public class DamageEffect : MonoBehaviour
     }
     public void Remove()
     {
-        Helper.SetLayer(thisTransform, 1);
+        Helper.SetLayer(thisTransform, (int)Layers.hidden);
 
         if (animator != null)
         {

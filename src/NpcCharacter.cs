@@ -207,9 +207,9 @@ public class NpcCharacter : MonoBehaviour
             return;
 
         if (state)
-            Helper.SetLayer(thisShadow.transform, 0);
+            Helper.SetLayer(thisShadow.transform, (int)Layers.def);
         else
-            Helper.SetLayer(thisShadow.transform, 1);
+            Helper.SetLayer(thisShadow.transform, (int)Layers.hidden);
     }
 
     private void SaveSpriteOrder()

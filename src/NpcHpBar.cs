@@ -70,7 +70,7 @@ public class NpcHpBar : MonoBehaviour
             HideBar();
             barCurrent = barGreen;
             if (barYellow != null)
-                barYellow.gameObject.layer = 1;
+                barYellow.gameObject.layer = (int)Layers.hidden;
         }
     }
 
@@ -197,14 +197,14 @@ public class NpcHpBar : MonoBehaviour
         // 40 of 100 shows yellow.
         if (barCurrent == barGreen && hpPercent < 0.5f)
         {
-            barYellow.gameObject.layer = 0;
-            barGreen.gameObject.layer = 1;
+            barYellow.gameObject.layer = (int)Layers.def;
+            barGreen.gameObject.layer = (int)Layers.hidden;
             barCurrent = barYellow;
         }
         else if (barCurrent != barGreen && hpPercent >= 0.5f)
         {
-            barGreen.gameObject.layer = 0;
-            barYellow.gameObject.layer = 1;
+            barGreen.gameObject.layer = (int)Layers.def;
+            barYellow.gameObject.layer = (int)Layers.hidden;
             barCurrent = barGreen;
         }
         barCurrent.localScale = new Vector2(Mathf.Clamp(hpPercent, 0f, 1f), barCurrent.localScale.y);
@@ -230,11 +230,11 @@ public class NpcHpBar : MonoBehaviour
     private void ShowBar()
     {
         if (thisTransform != null)
-            Helper.SetLayer(thisTransform, 0);
+            Helper.SetLayer(thisTransform, (int)Layers.def);
         if (barCurrent != barYellow)
-            barYellow.gameObject.layer = 1;
+            barYellow.gameObject.layer = (int)Layers.hidden;
         else if (barCurrent != barGreen)
-            barGreen.gameObject.layer = 1;
+            barGreen.gameObject.layer = (int)Layers.hidden;
     }
 
     public void HideBar()
@@ -246,7 +246,7 @@ public class NpcHpBar : MonoBehaviour
             return;
         }
         if (thisTransform != null)
-            Helper.SetLayer(thisTransform, 1);
+            Helper.SetLayer(thisTransform, (int)Layers.hidden);
     }
 
     public void LockRotationAndScale()

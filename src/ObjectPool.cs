@@ -642,7 +642,7 @@ public class ObjectPool : MonoBehaviour
 		}
 		else if (kind == ObjectKinds.collectable)
 		{
-			Helper.SetLayer(trans, 0, null);
+			Helper.SetLayer(trans, (int)Layers.def, null);
 
 			Collectable collect;
 			if (GameManager.collectableTable.TryGet(trans, out collect))

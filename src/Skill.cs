@@ -108,8 +108,8 @@ public class Skill : MonoBehaviour {
     }
 
     public void DefaultStart() {
-        // Remove sets layer 1 again, so layer 0 marks a skill that is in play.
-        Helper.SetLayer(thisTransform, 0);
+        // Remove hides it again, so the default layer marks a skill that is in play.
+        Helper.SetLayer(thisTransform, (int)Layers.def);
 
         switch (objectType) {
             case SkillTypes.forceOfWrath:
@@ -570,7 +570,7 @@ public class Skill : MonoBehaviour {
 
     public void Remove() {
         StopParticles();
-        Helper.SetLayer(thisTransform, 1);
+        Helper.SetLayer(thisTransform, (int)Layers.hidden);
         ObjectPool.RemoveObject(ObjectKinds.skill, (int)objectType, thisTransform);
     }
 }
