@@ -246,12 +246,12 @@ public class Collectable : MonoBehaviour
             case CollectableTypes.diamond:
                 viewportTargetPos = new Vector3(0.92f, 0.12f, MainCamera.thisTransform.position.z);
                 viewportControlOffset = new Vector2(-1, -1);
-                AudioManager.PlayCollection(16, AudioKinds.general);
+                AudioManager.PlayCollection((int)AudioTypes.collectDiamond, AudioKinds.general);
                 break;
             case CollectableTypes.gold:
                 viewportTargetPos = new Vector3(0.92f, 0.84f, MainCamera.thisTransform.position.z);
                 viewportControlOffset = new Vector2(-1, 1);
-                AudioManager.PlayCollection(15, AudioKinds.general);
+                AudioManager.PlayCollection((int)AudioTypes.collectGold, AudioKinds.general);
                 break;
         }
 

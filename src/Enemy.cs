@@ -56,7 +56,7 @@ public class Enemy : Npc
 		// Creepers get a damage effect pooled ahead of time for the explosion.
 		if(objectType == (int)EnemyTypes.creeper)
 		{
-			ObjectPool.PrepareObject(ObjectKinds.damageEffect, 16, 1);
+			ObjectPool.PrepareObject(ObjectKinds.damageEffect, (int)EffectTypes.chunk, 1);
 		}
 
 		InitComplete();

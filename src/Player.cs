@@ -394,7 +394,7 @@ public class Player : Npc
         }
 
         // Sound Effect
-        AudioManager.PlayCollection(1, AudioKinds.skill);
+        AudioManager.PlayCollection((int)SkillTypes.spreadFire, AudioKinds.skill);
 
         character.animator.CrossFade("attack4", 0.1f);
     }
@@ -491,7 +491,7 @@ public class Player : Npc
         }
 
         // Sound Effect
-        AudioManager.PlayCollection(0, AudioKinds.skill);
+        AudioManager.PlayCollection((int)SkillTypes.forceOfWrath, AudioKinds.skill);
 
         // Coroutine
         StartCoroutine(ForceOfWrathRoutine());
@@ -534,7 +534,7 @@ public class Player : Npc
         float xPos = 3f * moveDirection.x;  // 3f
 
         // Sound Effect
-        AudioManager.PlayCollection(6, AudioKinds.skill);
+        AudioManager.PlayCollection((int)SkillTypes.blackHole, AudioKinds.skill);
 
         ObjectPool.SpawnSkill(SkillTypes.blackHole, new Vector3(character.thisCollider.bounds.max.x + xPos, character.thisCollider.bounds.min.y));
     }
@@ -546,7 +546,7 @@ public class Player : Npc
         float xPos = 2.9f * moveDirection.x;    // 2.9f
 
         // Sound Effect
-        AudioManager.PlayCollection(5, AudioKinds.skill);
+        AudioManager.PlayCollection((int)SkillTypes.meteorStrike, AudioKinds.skill);
 
         // The meteor x stays between points near the player base and the enemy base.
         ObjectPool.SpawnSkill(SkillTypes.meteorStrike, new Vector3(Mathf.Clamp(character.thisCollider.bounds.center.x + xPos, Settings.playerBasePos.x - 2.5f, Settings.enemyBasePos.x - 2f), -0.2f));
@@ -595,7 +595,7 @@ public class Player : Npc
             }
 
             // Sound Effect
-            AudioManager.PlayCollection(2, AudioKinds.skill);
+            AudioManager.PlayCollection((int)SkillTypes.feelThePower, AudioKinds.skill);
 
             // Sprites Swap
             foreach (var p in feelThePowerSpriteSwap)
@@ -793,7 +793,7 @@ public class Player : Npc
         skillsData.TryGetValue(SkillTypes.invulnerable, out var skillData);
 
         // Sound Effect
-        AudioManager.PlayCollection(3, AudioKinds.skill);
+        AudioManager.PlayCollection((int)SkillTypes.invulnerable, AudioKinds.skill);
 
         // Player
         AddAffliction(0, EffectTypes.invulnerable, skillData.duration, 1);

@@ -92,8 +92,8 @@ public class Skill : MonoBehaviour {
             }
         }
 
-        // Skill type 0 always uses the meleeThrust damage effect, whatever its data says.
-        if (objectType == 0) {
+        // Force of wrath always uses the meleeThrust damage effect, whatever its data says.
+        if (objectType == SkillTypes.forceOfWrath) {
             stats.attackData.damageEffectType = EffectTypes.meleeThrust;
         }
 
@@ -124,7 +124,7 @@ public class Skill : MonoBehaviour {
             case SkillTypes.callOfTheKnights:
                 StartCoroutine(CallOfTheKnights());
                 // Of the four skills, only this one plays a sound when it starts.
-                AudioManager.PlayCollection(4, AudioKinds.skill, ObjectKinds.skill, audioSource);
+                AudioManager.PlayCollection((int)SkillTypes.callOfTheKnights, AudioKinds.skill, ObjectKinds.skill, audioSource);
                 break;
         }
     }

@@ -80,7 +80,7 @@ public class Tower : Npc {
             invulAffliction = invulEffect.AddComponent<AfflictionEffect>();
 
             if (invulAffliction != null) {
-                invulAffliction.Init(8, false);
+                invulAffliction.Init((int)EffectTypes.invulnerable, false);
             }
         }
     }
