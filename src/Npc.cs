@@ -65,7 +65,7 @@ public class Npc : MonoBehaviour {
 		// Anything still without an effect gets the melee effect below.
 		if(baseStats.projectileType != ProjectileTypes.none){
 			rangedAttack = true;
-			projectileSpawnPos = (Vector3) Settings.ProjectileSpawnPos(objectKind, objectType);
+			projectileSpawnPos = Settings.ProjectileSpawnPos(objectKind, objectType);
 			if(objectKind != ObjectKinds.player){
 				if(baseStats.attackData.damageEffectType == EffectTypes.none){
 					if(baseStats.projectileType == ProjectileTypes.bomb){
@@ -263,8 +263,7 @@ public class Npc : MonoBehaviour {
 	}
 
 	public Npc CheckForTarget(ObjectKinds targetKind, bool aeRange = false, float range = -1) {
-		List<ObjectKinds> tmpkinds = new List<ObjectKinds>{targetKind};
-		return CheckForTarget(tmpkinds, aeRange, range);
+		return CheckForTarget(new List<ObjectKinds>{targetKind}, aeRange, range);
 	}
 	
 	public Npc CheckForTarget(List<ObjectKinds> targetKindList, bool aeRange = false, float range = -1) {
@@ -277,8 +276,7 @@ public class Npc : MonoBehaviour {
 	}
 
 	public List<KeyValuePair<Npc, float>> CheckForTargets(ObjectKinds targetKind, bool aeRange = false, float range = -1) {
-		List<ObjectKinds> tmpkinds = new List<ObjectKinds>{targetKind};
-		return CheckForTargets(tmpkinds, aeRange, range);
+		return CheckForTargets(new List<ObjectKinds>{targetKind}, aeRange, range);
 	}
 
 	public List<KeyValuePair<Npc, float>> CheckForTargets(List<ObjectKinds> targetKindList, bool aeRange = false, float range = -1) {
@@ -989,7 +987,6 @@ public class Npc : MonoBehaviour {
 			// goes back to the pool.
 			alpha -= 0.2F;
 			foreach(SpriteRenderer spriteRenderer in character.spriteRenderers) {
-				Color spriteColor = spriteRenderer.color;
 				spriteRenderer.color = new Color(spriteRenderer.color.r,spriteRenderer.color.g,spriteRenderer.color.b, alpha);
 			}
 			yield return new WaitForSeconds(0.03F);

@@ -546,20 +546,14 @@ public class ObjectPool : MonoBehaviour
 
 					if (!objectPoolTable.ContainsKey(kind))
 					{
-						var dict1 = new Dictionary<int, List<Transform>>();
-						objectPoolTable.Add(kind, dict1);
-
-						var dict2 = new Dictionary<int, List<Transform>>();
-						objectListTable.Add(kind, dict2);
+						objectPoolTable.Add(kind, new Dictionary<int, List<Transform>>());
+						objectListTable.Add(kind, new Dictionary<int, List<Transform>>());
 					}
 
 					if (!objectPoolTable[kind].ContainsKey(type))
 					{
-						var list1 = new List<Transform>();
-						objectPoolTable[kind].Add(type, list1);
-
-						var list2 = new List<Transform>();
-						objectListTable[kind].Add(type, list2);
+						objectPoolTable[kind].Add(type, new List<Transform>());
+						objectListTable[kind].Add(type, new List<Transform>());
 					}
 
 					objectPoolTable[kind][type].Add(objectList[i].transform);

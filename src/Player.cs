@@ -1000,7 +1000,7 @@ public class Player : Npc
         }
     }
 
-    public new static float GetAttackDelay()
+    public static float GetAttackDelay()
     {
         if (instance != null && !instance.skillControlsAttack && instance.character != null)
         {

@@ -392,7 +392,6 @@ public class Skill : MonoBehaviour {
                     alpha -= 0.1f;
 
                     foreach (SpriteRenderer sprite in npc.character.spriteRenderers) {
-                        Color spriteColor = sprite.color;
                         sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, alpha);
                     }
                 }
