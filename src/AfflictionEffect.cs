@@ -97,7 +97,7 @@ public class AfflictionEffect : MonoBehaviour {
 		}
 
 		Helper.SetLayer (thisTransform, (int)Layers.def);
-		playParticles ();
+		PlayParticles ();
 	}
 
 	void SetSpriteOrder (int spriteOrderOffset) {
@@ -132,7 +132,7 @@ public class AfflictionEffect : MonoBehaviour {
 		}
 	}
 
-	void playParticles () {
+	void PlayParticles () {
 		if (thisParticles == null) {
 			return;
 		}

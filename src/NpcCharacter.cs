@@ -163,7 +163,7 @@ public class NpcCharacter : MonoBehaviour
             Helper.LogMissing("Animator RuntimeAnimatorController", npcParent.objectKind, npcParent.objectType);
 
         if (thisCollider == null)
-            Helper.LogMissing("BoxCollider3D", npcParent.objectKind, npcParent.objectType);
+            Helper.LogMissing("BoxCollider2D", npcParent.objectKind, npcParent.objectType);
     }
 
     private SpriteRenderer GetShadow()

@@ -674,9 +674,9 @@ public class ObjectPool : MonoBehaviour
 		}
 	}
 
-	public static void ObjectInitDone(GameObject trans)
+	public static void ObjectInitDone(GameObject gameObject)
 	{
-		trans.tag = "init";
+		gameObject.tag = "init";
 	}
 
 	/// <summary>

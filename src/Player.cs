@@ -26,13 +26,13 @@ public class Player : Npc
     // Functions
     public void Init()
     {
-        // If Playable was already initialized
+        // If the player was already initialized
         if (init)
         {
             return;
         }
 
-        // Playable Instance
+        // Player instance
         if (instance == null)
         {
             instance = this;
@@ -84,7 +84,7 @@ public class Player : Npc
         // Player is Allowed to Move
         movable = true;
 
-        // Send Info to BattleManager
+        // Mark the player as initialized
         InitComplete();
     }
 
@@ -800,7 +800,7 @@ public class Player : Npc
         // The player base is made invulnerable for the same duration.
         PlayerBase.Invulnerable(skillData.duration);
 
-        // Playable
+        // Units
         for (int i = 0; i < GameManager.npcActive.Count; i++)
         {
             var n = GameManager.npcActive[i];

@@ -137,7 +137,8 @@ public class PlayerBase : MonoBehaviour
 		// A second call before the first ends replaces the scheduled end, so the new duration counts.
 		instance.CancelInvoke(nameof(InvulnerableEnd));
 		instance.Invoke(nameof(InvulnerableEnd), duration);
-	} private void InvulnerableEnd(){
+	}
+	private void InvulnerableEnd(){
 		invulnerable = false;
 		if(invulAffliction != null){
 			invulAffliction.Stop();
