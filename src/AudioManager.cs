@@ -715,17 +715,17 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitAttackCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 2);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitMelee);
                 }
             }
             else if (kind == AudioKinds.ranged)
             {
-                // For the player, ranged never looks up a per-type collection. It tries default
-                // slot 1 and then default slot 3.
-                collection = FindCollection(audioLibrary.npcDefaultCollections, 1);
+                // For the player, ranged never looks up a per-type collection. It tries the
+                // playerRanged default and then the unitRanged one.
+                collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.playerRanged);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 3);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitRanged);
                 }
             }
             else if (kind == AudioKinds.damage)
@@ -733,7 +733,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitDamageCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 4);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitDamage);
                 }
             }
             else if (kind == AudioKinds.death)
@@ -741,7 +741,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitDeathCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 5);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitDeath);
                 }
             }
             else if (kind == AudioKinds.walk)
@@ -756,7 +756,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitAttackCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 2);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitMelee);
                 }
             }
             else if (kind == AudioKinds.ranged)
@@ -764,7 +764,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitAttackCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 3);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitRanged);
                 }
             }
             else if (kind == AudioKinds.damage)
@@ -772,7 +772,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitDamageCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 4);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitDamage);
                 }
             }
             else if (kind == AudioKinds.death)
@@ -780,7 +780,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.unitDeathCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 5);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.unitDeath);
                 }
             }
             else if (kind == AudioKinds.walk)
@@ -795,7 +795,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.towerAttackCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 6);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.towerRanged);
                 }
             }
             else if (kind == AudioKinds.damage)
@@ -803,7 +803,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.towerDamageCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 7);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.towerDamage);
                 }
             }
             else if (kind == AudioKinds.death)
@@ -811,7 +811,7 @@ public class AudioManager : MonoBehaviour
                 collection = FindCollection(audioLibrary.towerDeathCollections, type);
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 8);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.towerDeath);
                 }
             }
         }
@@ -826,7 +826,7 @@ public class AudioManager : MonoBehaviour
                 }
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 9);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.enemyMelee);
                 }
             }
             else if (kind == AudioKinds.ranged)
@@ -838,7 +838,7 @@ public class AudioManager : MonoBehaviour
                 }
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 10);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.enemyRanged);
                 }
             }
             else if (kind == AudioKinds.damage)
@@ -850,7 +850,7 @@ public class AudioManager : MonoBehaviour
                 }
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 11);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.enemyDamage);
                 }
             }
             else if (kind == AudioKinds.death)
@@ -862,7 +862,7 @@ public class AudioManager : MonoBehaviour
                 }
                 if (collection == null)
                 {
-                    collection = FindCollection(audioLibrary.npcDefaultCollections, 12);
+                    collection = FindCollection(audioLibrary.npcDefaultCollections, (int)NpcDefaultAudioTypes.enemyDeath);
                 }
             }
             else if (kind == AudioKinds.walk)

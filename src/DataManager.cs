@@ -216,7 +216,7 @@ public static class DataManager
 	{
 		// All three keys are always present, so callers can index the result without checking,
 		// even when saveData is null.
-		Dictionary<ObjectKinds, List<int> > temp = new Dictionary<ObjectKinds, List<int> >(){{ObjectKinds.unit, new List<int>()}, 
+		Dictionary<ObjectKinds, List<int> > selected = new Dictionary<ObjectKinds, List<int> >(){{ObjectKinds.unit, new List<int>()}, 
 						 {ObjectKinds.tower, new List<int>()}, {ObjectKinds.skill, new List<int>()} };
 		
 		if(saveData != null)
@@ -225,11 +225,11 @@ public static class DataManager
 			{
 				foreach(SaveData.Unit npc in saveData.units)
 				{
-					// Only unlocked entries (level above 0) are returned, at most 4 units and 2
-					// towers or skills, in save-list order.
-					if(npc.selected && npc.level > 0 && temp[ObjectKinds.unit].Count < 4)
+					// Only unlocked entries (level above 0) are returned, at most the selectable
+					// amount of each kind, in save-list order.
+					if(npc.selected && npc.level > 0 && selected[ObjectKinds.unit].Count < Settings.selectableAmounts[ObjectKinds.unit])
 					{
-						temp[ObjectKinds.unit].Add((int)npc.type);
+						selected[ObjectKinds.unit].Add((int)npc.type);
 					}
 				}
 			}
@@ -237,9 +237,9 @@ public static class DataManager
 			{
 				foreach(SaveData.Tower npc in saveData.towers)
 				{
-					if(npc.selected && npc.level > 0 && temp[ObjectKinds.tower].Count < 2)
+					if(npc.selected && npc.level > 0 && selected[ObjectKinds.tower].Count < Settings.selectableAmounts[ObjectKinds.tower])
 					{
-						temp[ObjectKinds.tower].Add((int)npc.type);
+						selected[ObjectKinds.tower].Add((int)npc.type);
 					}
 				}
 			}
@@ -247,9 +247,9 @@ public static class DataManager
 			{
 				foreach(SaveData.Skill npc in saveData.skills)
 				{
-					if(npc.selected && npc.level > 0 && temp[ObjectKinds.skill].Count < 2)
+					if(npc.selected && npc.level > 0 && selected[ObjectKinds.skill].Count < Settings.selectableAmounts[ObjectKinds.skill])
 					{
-						temp[ObjectKinds.skill].Add((int)npc.type);
+						selected[ObjectKinds.skill].Add((int)npc.type);
 					}
 				}
 			}
@@ -259,7 +259,7 @@ public static class DataManager
 			Helper.LogWarning("GetSelected: saveData doeas not exist.");
 		}
 		
-		return temp;
+		return selected;
 	}
 
 
@@ -509,9 +509,9 @@ public static class DataManager
 
 						if(level.victory == 1)
 						{
-							// (lv - 1)/10 is integer division, so Ceil adds nothing: level 25 with
-							// 8 diamonds gives 8 * (2 + 1) = 24 on the first win.
-							lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/10) + 1));
+							// (lv - 1)/levelsPerWorld is integer division, so Ceil adds nothing: level
+							// 25 with 8 diamonds gives 8 * (2 + 1) = 24 on the first win.
+							lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/Settings.levelsPerWorld) + 1));
 							SetCollectableAmount(CollectableTypes.diamond, AmountTypes.bonus, lastBonus, true);
 						}
 						else
@@ -519,7 +519,7 @@ public static class DataManager
 							// Repeat wins pay 0.75 of the tier factor with no +1, so levels 1 to
 							// 10 give no bonus: level 25 with 8 diamonds gives (int)(8 * 1.5) =
 							// 12.
-							lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/10) * 0.75));
+							lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/Settings.levelsPerWorld) * 0.75));
 							SetCollectableAmount(CollectableTypes.diamond, AmountTypes.bonus, lastBonus, true);
 						}
 					}
@@ -532,7 +532,7 @@ public static class DataManager
 					{
 						// Defeat pays 0.9 of the tier factor: level 25 with 8 diamonds gives
 						// (int)(8 * 1.8) = 14.
-						lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/10) * 0.9));
+						lastBonus = (int)(collectedDiamond * (Mathf.Ceil((lv - 1)/Settings.levelsPerWorld) * 0.9));
 						SetCollectableAmount(CollectableTypes.diamond, AmountTypes.bonus, lastBonus, true);
 					}
 				}
@@ -546,8 +546,7 @@ public static class DataManager
 			// Endless runs always count as a victory; the score's setter keeps the higher score.
 			lastLevelResult = LevelResults.victory;
 			
-			int type = (int)GameManager.playData.mapType;
-			SaveData.EndlessLevel endless = saveData.endlessLevels.GetValue((MapTypes)type);
+			SaveData.EndlessLevel endless = saveData.endlessLevels.GetValue(GameManager.playData.mapType);
 			if(endless != null)
 			{
 				endless.score = GameManager.playData.endlessScore;
