@@ -16,42 +16,42 @@ public static class ExtensionMethods
     /// Once the value is true, it stays true: false then true gives true, and true then false keeps
     /// true.
     /// </summary>
-    public static bool SafeSet (this bool oldlValue, bool newValue)
+    public static bool SafeSet (this bool oldValue, bool newValue)
     {
-        if(oldlValue == false)
+        if(oldValue == false)
         {
             return newValue;
         }
 
-        return oldlValue;
+        return oldValue;
     }
 
     /// <summary>
     /// The value only ever rises: 5 with 3 keeps 5, and 5 with 8 gives 8. Equal values keep the old
     /// one.
     /// </summary>
-    public static int SafeSet (this int oldlValue, int newValue)
+    public static int SafeSet (this int oldValue, int newValue)
     {
-        if(newValue > oldlValue)
+        if(newValue > oldValue)
         {
             return newValue;
         }
 
-        return oldlValue;
+        return oldValue;
     }
 
     /// <summary>
     /// A null or empty newValue never replaces the old text; any other string, including
     /// whitespace, does.
     /// </summary>
-    public static string SafeSet (this string oldlValue, string newValue)
+    public static string SafeSet (this string oldValue, string newValue)
     {
         if(newValue != null && newValue.Length > 0)
         {
             return newValue;
         }
 
-        return oldlValue;
+        return oldValue;
     }
 
     #endregion
@@ -180,7 +180,7 @@ public static class ExtensionMethods
     /// Returns 0 both when the first element matches and when nothing matches, so callers cannot
     /// tell those cases apart from the result alone.
     /// </summary>
-    public static int keyIndex <T1> (this List < T1 > list, int key) where T1 : SaveData.SaveType
+    public static int KeyIndex <T1> (this List < T1 > list, int key) where T1 : SaveData.SaveType
     {
         for(int i = 0; i < list.Count; i ++ )
         {

@@ -10,7 +10,7 @@ public class GameInfo : MonoBehaviour {
     //Instance
     public static GameInfo instance { get; private set; }
     public GameStates gameState;
-    public float cameraleftBorder;
+    public float cameraLeftBorder;
     public float cameraRightBorder;
     public float playerDirection;
     public float playerXSpeed;
@@ -24,7 +24,7 @@ public class GameInfo : MonoBehaviour {
 
 
     void Awake(){
-        //Make Instanve
+        //Make Instance
         if(instance == null){
             instance = this;
             DontDestroyOnLoad(gameObject);
@@ -39,7 +39,7 @@ public class GameInfo : MonoBehaviour {
         if (GameManager.instance != null){
             gameState = GameManager.gameState;
         }
-        cameraleftBorder = MainCamera.leftBorder;
+        cameraLeftBorder = MainCamera.leftBorder;
         cameraRightBorder = MainCamera.rightBorder;
         // The player only exists during a level, so its fields keep their last values otherwise.
         if (Player.instance != null){ 

@@ -56,7 +56,7 @@ public class Helper : MonoBehaviour
                 objectName = ((EnemyTypes)type).ToString ();
                 break;
             default:
-                objectName = ((int)type).ToString ();
+                objectName = type.ToString ();
                 break;
             }
             Debug.LogWarning ("* Missing " + component + " for " + kind + ", ID: " + objectName + " *"); 
@@ -151,13 +151,13 @@ public class Helper : MonoBehaviour
             byte[] key = Encoding.UTF8.GetBytes (keyString);
             // AES needs a 16-byte IV, and 16 ASCII characters give exactly 16 UTF-8 bytes.
             byte[] iv = Encoding.UTF8.GetBytes (RandomString (16)); 
-            AesManaged tdes = new AesManaged {
+            AesManaged aes = new AesManaged {
                 BlockSize = 128,
                 Key = key,
                 IV = iv
             };
             using (MemoryStream memStream = new MemoryStream ()) {
-                using (CryptoStream crypStream = new CryptoStream (memStream, tdes.CreateEncryptor (), CryptoStreamMode.Write)) {
+                using (CryptoStream crypStream = new CryptoStream (memStream, aes.CreateEncryptor (), CryptoStreamMode.Write)) {
                     using (StreamWriter sw = new StreamWriter (crypStream)) {
                         sw.Write (plainText);
                         sw.Flush ();
@@ -179,19 +179,19 @@ public class Helper : MonoBehaviour
             byte[] buffer = Convert.FromBase64String (cipherText.Substring (16).Replace (" ", "+"));
             byte[] iv = Encoding.UTF8.GetBytes (cipherText.Substring (0, 16));
             byte[] key = Encoding.UTF8.GetBytes (keyString);
-            AesManaged tdes = new AesManaged {
+            AesManaged aes = new AesManaged {
                 BlockSize = 128,
                 Key = key,
                 IV = iv
             };
             using (MemoryStream memStream = new MemoryStream (buffer)) {
-                using (CryptoStream crypStream = new CryptoStream (memStream, tdes.CreateDecryptor (), CryptoStreamMode.Read)) {
+                using (CryptoStream crypStream = new CryptoStream (memStream, aes.CreateDecryptor (), CryptoStreamMode.Read)) {
                     using (StreamReader sr = new StreamReader (crypStream)) {
                         return sr.ReadToEnd ();
                     }
                 }
             }
-        } catch (System.Exception e) { Helper.LogWarning ("Encrypt error: " + e); }
+        } catch (System.Exception e) { Helper.LogWarning ("Decrypt error: " + e); }
         return null;
     }
 
@@ -296,8 +296,8 @@ public class Helper : MonoBehaviour
     }
 
     public static UnityEngine.Object LoadResource (ObjectKinds kind, int objectType=-1) {
-        string router;
-        if (Settings.resourcePaths.TryGet (kind, out router)) {
+        string path;
+        if (Settings.resourcePaths.TryGet (kind, out path)) {
 
             UnityEngine.Object obj = null;
             string subPath = string.Empty;
@@ -306,30 +306,30 @@ public class Helper : MonoBehaviour
                 // These kinds fill a "{0}" placeholder in their path with the number; other kinds
                 // append the enum name to the path instead.
                 if (kind == ObjectKinds.background || kind == ObjectKinds.playerBase || kind == ObjectKinds.enemyBase) {
-                    router = router.Replace ("{0}", objectType.ToString ());
+                    path = path.Replace ("{0}", objectType.ToString ());
 
                 } else {
                     // For the player the path is used as it is, so subPath stays empty, and the
-                    // fallback then tries router + "/".
+                    // fallback then tries path + "/".
                     if (kind != ObjectKinds.player) {
-                        subPath = GetNameFromEnum (kind, (int)objectType);
+                        subPath = GetNameFromEnum (kind, objectType);
                     }
-                    router += subPath;
+                    path += subPath;
                 }
             }
 
             try {
-                obj = Resources.Load (router, Helper.GetSystemType (kind));
+                obj = Resources.Load (path, Helper.GetSystemType (kind));
                 //check for subfolder path
                 if (obj == null) {
                     // Retries with a subfolder of the same name, e.g. ".../fireTower/fireTower".
-                    obj = Resources.Load (router + "/" + subPath, Helper.GetSystemType (kind)); 
+                    obj = Resources.Load (path + "/" + subPath, Helper.GetSystemType (kind)); 
                 }
             } catch (System.Exception e) { Log (e); }
 
 
             if (obj == null) {
-                LogWarning ("Resource not found at: " + router); 
+                LogWarning ("Resource not found at: " + path); 
             }
             return obj;
         }
@@ -375,7 +375,7 @@ public class Helper : MonoBehaviour
         return ((1f - time) * (1f - time) * start) + (2f * time * (1f - time) * control) + (time * time * end);
     }
 
-    public static int StrinEnumToInt (System.Type t, string s, int defaultValue = -1) {
+    public static int StringEnumToInt (System.Type t, string s, int defaultValue = -1) {
         if (System.Enum.IsDefined (t, s)) {
             return (int)System.Enum.Parse (t, s);
         } else
@@ -386,28 +386,26 @@ public class Helper : MonoBehaviour
     public static T[] GetEnumValues<T> () where T : IComparable, IFormattable, IConvertible {
         System.Array tValues = System.Enum.GetValues (typeof (T));
         // The cast is valid only when T is an enum; any other T makes GetValues throw.
-        T[] _t = (T[])tValues;
-        return _t;
+        return (T[])tValues;
     }
 
     public static int[] GetEnumValuesAsInt<T> () where T : IComparable, IFormattable, IConvertible {
         System.Array tValues = System.Enum.GetValues (typeof (T));
         // Enum arrays can be cast this way only for enums backed by int.
-        int[] _t = (int[])tValues;
-        return _t;
+        return (int[])tValues;
     }
 
     public static List<int> GetEnumValuesAsIntList<T> () where T : IComparable, IFormattable, IConvertible {
-        List<int> _t = new List<int> ();
+        List<int> values = new List<int> ();
 
         System.Array tValues = System.Enum.GetValues (typeof (T));
         int[] enumIntArray = (int[])tValues; 
 
 
-        foreach (int systemName in enumIntArray) {
-            _t.Add (systemName);
+        foreach (int value in enumIntArray) {
+            values.Add (value);
         }
-        return _t;
+        return values;
     }
 
     public static int[] GetEnumValuesFromKind (ObjectKinds kind) {
@@ -465,8 +463,7 @@ public class Helper : MonoBehaviour
     }
 
     public static string ColorToHex (Color32 color) {
-        string hex = color.r.ToString ("X2") + color.g.ToString ("X2") + color.b.ToString ("X2");
-        return hex;
+        return color.r.ToString ("X2") + color.g.ToString ("X2") + color.b.ToString ("X2");
     }
 
     public static Color HexToColor (string hex) {
@@ -480,8 +477,7 @@ public class Helper : MonoBehaviour
         byte g = byte.Parse (hex.Substring (2, 2), System.Globalization.NumberStyles.HexNumber);
         byte b = byte.Parse (hex.Substring (4, 2), System.Globalization.NumberStyles.HexNumber);
 
-        Color col = new Color32 (r, g, b, 255);
-        return col;
+        return new Color32 (r, g, b, 255);
     }
 
     #endregion
@@ -522,36 +518,35 @@ public class Helper : MonoBehaviour
     public static Bounds GetSpriteBounds (Transform trans, SpriteRenderer[] renderers) {
         // The bounds start at the transform's position, so the pivot is always inside the result
         // even if every sprite lies to one side of it.
-        float textWidthMin = trans.position.x;
-        float textWidthMax = trans.position.x;
-        float textHeightMin = trans.position.y;
-        float textHeightMax = trans.position.y;
+        float minX = trans.position.x;
+        float maxX = trans.position.x;
+        float minY = trans.position.y;
+        float maxY = trans.position.y;
 
         for (int i = 0; i < renderers.Length; i++) {
             if (renderers [i].sprite != null) {
-                if (renderers [i].bounds.min.x < textWidthMin) {
-                    textWidthMin = renderers [i].bounds.min.x;
+                if (renderers [i].bounds.min.x < minX) {
+                    minX = renderers [i].bounds.min.x;
                 }
-                if (renderers [i].bounds.max.x > textWidthMax) {
-                    textWidthMax = renderers [i].bounds.max.x;
+                if (renderers [i].bounds.max.x > maxX) {
+                    maxX = renderers [i].bounds.max.x;
                 }
 
-                if (renderers [i].bounds.min.y < textHeightMin) {
-                    textHeightMin = renderers [i].bounds.min.y;
+                if (renderers [i].bounds.min.y < minY) {
+                    minY = renderers [i].bounds.min.y;
                 }
-                if (renderers [i].bounds.max.y > textHeightMax) {
-                    textHeightMax = renderers [i].bounds.max.y;
+                if (renderers [i].bounds.max.y > maxY) {
+                    maxY = renderers [i].bounds.max.y;
                 }
             }
         }
 
-        float width = Mathf.Abs(textWidthMin - textWidthMax);
-        float height = Mathf.Abs(textHeightMin - textHeightMax);
+        float width = Mathf.Abs(minX - maxX);
+        float height = Mathf.Abs(minY - maxY);
 
         // The centre is given relative to trans.position, so the Bounds are in the transform's
         // local offset and not in world space.
-        Bounds b = new Bounds (-new Vector3(trans.position.x - (textWidthMin + (width * .5f)), trans.position.y - (textHeightMin + (height * .5f)), 0), new Vector2(width, height));
-        return b;
+        return new Bounds (-new Vector3(trans.position.x - (minX + (width * .5f)), trans.position.y - (minY + (height * .5f)), 0), new Vector2(width, height));
 
     }
 
