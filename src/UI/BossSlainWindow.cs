@@ -69,7 +69,7 @@ namespace UI {
             }
 
             OpenWindow();
-            AudioManager.PlayCollectionDelayed(9, 0.5f);
+            AudioManager.PlayCollectionDelayed((int)AudioTypes.generalUnlock, 0.5f);
         }
     }
 }

@@ -119,7 +119,7 @@ namespace UI
 
         void Unlock()
         {
-            AudioManager.PlayCollection(10, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.bossUnlock, AudioKinds.general);
 
             CloseWindow();
 

@@ -60,7 +60,7 @@ namespace UI
 
         void PlayLevel()
         {
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 
             CloseWindow();
 

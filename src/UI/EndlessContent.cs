@@ -95,7 +95,7 @@ namespace UI
 
             GameManager.PlayEndlessLevel(mapType);
 
-            AudioManager.PlayCollection(4, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.mapLevelSelect, AudioKinds.general);
         }
     }
 }

@@ -235,7 +235,7 @@ namespace UI
                         // not on every tick.
                         if (!button.interactable)
                         {
-                            AudioManager.PlayCollection(19, AudioKinds.general);
+                            AudioManager.PlayCollection((int)AudioTypes.mineFull, AudioKinds.general);
 
                             if (buttonGlow != null)
                             {
@@ -309,7 +309,7 @@ namespace UI
                         levelText.text = TextManager.GetText(TextTypes.energyMaxLevel);
                     }
 
-                    AudioManager.PlayCollection(20, AudioKinds.general);
+                    AudioManager.PlayCollection((int)AudioTypes.mineUpgrade, AudioKinds.general);
 
                     StartCoroutine(Refresh());
                 }

@@ -299,7 +299,7 @@ namespace UI
             Loader.LoadScene(GameScenes.mapMenu);
 
             AudioManager.StopAllSfx();
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 
             AudioManager.StartMusic(MusicTypes.menu, true, false);
         }
@@ -312,7 +312,7 @@ namespace UI
             }
 
             AudioManager.StopAllSfx();
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 
             AudioManager.StartMusic(MusicTypes.menu, true, false);
 

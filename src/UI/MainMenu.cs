@@ -134,7 +134,7 @@ namespace UI {
 			}else{
 				Loader.LoadScene(GameScenes.mapMenu);
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 	}
 }

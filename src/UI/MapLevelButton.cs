@@ -50,7 +50,7 @@ namespace UI {
 				ChallengeWindow.instance.Show(level);
 			}else{
 				GameManager.PlayLevel(level);
-				AudioManager.PlayCollection(4, AudioKinds.general);
+				AudioManager.PlayCollection((int)AudioTypes.mapLevelSelect, AudioKinds.general);
 			}
 		}
 

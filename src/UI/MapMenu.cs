@@ -205,7 +205,7 @@ namespace UI {
 				return;
 			}
 			Loader.LoadScene(GameScenes.mainMenu);
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
 		void TestLevel(){
@@ -213,7 +213,7 @@ namespace UI {
 				return;
 			}
 			GameManager.PlayLevel(1);
-			AudioManager.PlayCollection(4, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.mapLevelSelect, AudioKinds.general);
 		}
 
 		void endlessWindowOpen(){
@@ -223,7 +223,7 @@ namespace UI {
 			if(EndlessWindow.instance != null){
 				EndlessWindow.instance.OpenWindow();
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
 		void upgradeWindowOpen(){
@@ -233,7 +233,7 @@ namespace UI {
 			if(UpgradeWindow.instance != null){
 				UpgradeWindow.instance.OpenWindow();
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
 		void starsPopupOpen(){
@@ -243,7 +243,7 @@ namespace UI {
 			if(starsExplanation != null){
 				starsExplanation.Show();
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
 		void diamondsPopupOpen(){
@@ -253,7 +253,7 @@ namespace UI {
 			if(diamondsExplanation != null){
 				diamondsExplanation.Show();
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 		public void shopWindowOpen(){
 			if(!InputManager.clickAllowed){
@@ -262,7 +262,7 @@ namespace UI {
 			if(ShopWindow.instance != null){
 				ShopWindow.instance.OpenWindow();
 			}
-			AudioManager.PlayCollection(1, AudioKinds.general);
+			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 	}
 }

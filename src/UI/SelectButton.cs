@@ -102,7 +102,7 @@ namespace UI
             }
 
             Toggle(isOn);
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
         }
 
         /// <summary>

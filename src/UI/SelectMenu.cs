@@ -356,13 +356,13 @@ namespace UI
         {
             if (!InputManager.clickAllowed) return;
             ChangeSelectWindow(1);
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
         }
         private void Back()
         {
             if (!InputManager.clickAllowed) return;
             ChangeSelectWindow(-1);
-            AudioManager.PlayCollection(1, AudioKinds.general);
+            AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
         }
 
         /// <summary>

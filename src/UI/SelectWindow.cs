@@ -224,7 +224,7 @@ namespace UI
             if (boosts > 0 || DataManager.IsFullVersion() || (Settings.debug && Settings.unlimitedBoost))
             {
                 BoostSelect();
-                AudioManager.PlayCollection(23, AudioKinds.general);
+                AudioManager.PlayCollection((int)AudioTypes.boostUse, AudioKinds.general);
             }
             else
             {
@@ -233,7 +233,7 @@ namespace UI
                 Loader.openShopOnMapLoad = true;
                 Loader.skipSelectToBoost = true;
 
-                AudioManager.PlayCollection(1, AudioKinds.general);
+                AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 
                 // save selected first
 
@@ -331,7 +331,7 @@ namespace UI
                     selectButtons[i].Init(ObjectKinds.boost, n == 0 ? first : selectButtons[n].objectType);
                 }
 
-                if(opened) AudioManager.PlayCollection(22, AudioKinds.general);
+                if(opened) AudioManager.PlayCollection((int)AudioTypes.boostSpin, AudioKinds.general);
 
                 // Stops early if the menu was closed, and then no result is stored.
                 if (!SelectMenu.IsEnabled()) break; // if we slow down and click quick on "back"
@@ -351,7 +351,7 @@ namespace UI
                     savedBoostArrayIt++;
                 }
 
-                AudioManager.PlayCollection(24, AudioKinds.general);
+                AudioManager.PlayCollection((int)AudioTypes.boostSelected, AudioKinds.general);
 
                 if (boostDescription != null) boostDescription.SetText(((BoostTypes)selectButtons[2].objectType + "Desc"), false);
 

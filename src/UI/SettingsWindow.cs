@@ -131,7 +131,7 @@ namespace UI {
       if (Loader.gameScene == GameScenes.mainMenu) AudioManager.MusicToggle (isOn);
       // The click sound is skipped while time is frozen, because at that point all sound is muted
       // for the pause.
-      if (Time.timeScale != 0f) AudioManager.PlayCollection (1, AudioKinds.general);
+      if (Time.timeScale != 0f) AudioManager.PlayCollection ((int)AudioTypes.click, AudioKinds.general);
     }
 
     private void ToggleMusicState (bool isOn) {
@@ -152,7 +152,7 @@ namespace UI {
       this.ToggleSfxState (isOn);
 
       if (Loader.gameScene == GameScenes.mainMenu) AudioManager.SfxToggle (isOn);
-      if (Time.timeScale != 0f) AudioManager.PlayCollection (1, AudioKinds.general);
+      if (Time.timeScale != 0f) AudioManager.PlayCollection ((int)AudioTypes.click, AudioKinds.general);
     }
 
     private void ToggleSfxState (bool isOn) {
@@ -175,7 +175,7 @@ namespace UI {
       this.ToggleLangState (isEn);
 
       // Play sfx
-      if (Time.timeScale != 0f) AudioManager.PlayCollection (1, AudioKinds.general);
+      if (Time.timeScale != 0f) AudioManager.PlayCollection ((int)AudioTypes.click, AudioKinds.general);
     }
 
     private void ToggleLangState (bool isEn) {
@@ -245,7 +245,7 @@ namespace UI {
       AudioManager.MuteAllSound (false);
       this.CloseWindow ();
 
-      AudioManager.PlayCollection (1, AudioKinds.general);
+      AudioManager.PlayCollection ((int)AudioTypes.click, AudioKinds.general);
     }
 
     // SAVE: Save settings to savedata
@@ -266,7 +266,7 @@ namespace UI {
       AudioManager.MuteAllSound (false);
 
       this.CloseWindow ();
-      AudioManager.PlayCollection (1, AudioKinds.general);
+      AudioManager.PlayCollection ((int)AudioTypes.click, AudioKinds.general);
     }
   }
 }

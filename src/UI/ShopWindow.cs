@@ -199,7 +199,7 @@ namespace UI {
     // Give ad reward. AdCallback calls this function
     public static void GiveAdReward () {
       // Boost reward audio
-      AudioManager.PlayCollection (25, AudioKinds.general);
+      AudioManager.PlayCollection ((int)AudioTypes.shopAdSuccess, AudioKinds.general);
 
       int boostAmount = DataManager.GetCollectableAmount (CollectableTypes.boost, AmountTypes.all);
         
@@ -254,7 +254,7 @@ namespace UI {
       // Update window content
       if (instance != null && instance.opened) {
         // Reward audio
-        AudioManager.PlayCollection (26, AudioKinds.general);
+        AudioManager.PlayCollection ((int)AudioTypes.shopPurchaseSuccess, AudioKinds.general);
 
         instance.SetFullVersionContent ();
         instance.SetBoostContent ();

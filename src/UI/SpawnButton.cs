@@ -54,10 +54,10 @@ namespace UI {
 				// SPAWN!
 				if (objectKind == ObjectKinds.unit) {
           ObjectPool.SpawnUnit ((UnitTypes) objectType);
-          AudioManager.PlayCollection (21, AudioKinds.general);  //Release the Knights!
+          AudioManager.PlayCollection ((int)AudioTypes.buyUnit, AudioKinds.general);  //Release the Knights!
         } else {
           ObjectPool.SpawnTower ((TowerTypes) objectType);
-          AudioManager.PlayCollection (18, AudioKinds.general);  //Tower under construction
+          AudioManager.PlayCollection ((int)AudioTypes.buildTower, AudioKinds.general);  //Tower under construction
         }
 			}
 		}

@@ -91,7 +91,7 @@ namespace UI
       OpenWindow();
 
       // Plays after a half-second delay.
-      AudioManager.PlayCollectionDelayed(9, 0.5f);
+      AudioManager.PlayCollectionDelayed((int)AudioTypes.generalUnlock, 0.5f);
     }
   }
 }

@@ -356,7 +356,7 @@ namespace UI
         {
           DataManager.SetCollectableAmount(CollectableTypes.diamond, AmountTypes.spent, upgradeCost);
           DataManager.Save();
-          AudioManager.PlayCollection(7, AudioKinds.general);
+          AudioManager.PlayCollection((int)AudioTypes.upgrade, AudioKinds.general);
         }
         else
         {

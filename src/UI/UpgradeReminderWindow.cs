@@ -55,7 +55,7 @@ namespace UI
         UpgradeWindow.instance.OpenWindow();
       }
 
-      AudioManager.PlayCollection(1, AudioKinds.general);
+      AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
     }
   }
 }

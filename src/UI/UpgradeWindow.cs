@@ -124,7 +124,7 @@ namespace UI
             UpgradeWindow.instance.ChangeCategory(kind);
           }
 
-          AudioManager.PlayCollection(1, AudioKinds.general);
+          AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
         }
       }
 

@@ -30,7 +30,7 @@ namespace UI
       }
 
       CloseWindow();
-      AudioManager.PlayCollection(1, AudioKinds.general);
+      AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
     }
 
     public void OpenWindow()
