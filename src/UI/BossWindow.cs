@@ -129,12 +129,12 @@ namespace UI
         }
 
         /// <summary>
-        /// Integer division groups levels by tens. Level 20 gives ((2-1)*8+6.63336)*3 = 43.9,
+        /// Integer division groups levels by world. Level 20 gives ((2-1)*8+6.63336)*3 = 43.9,
         /// rounded to 44; level 10 gives 19.9, rounded to 20.
         /// </summary>
         int GetLevelStarsNeeded(int level)
         {
-            float count = ((Mathf.Floor(level / 10) - 1) * 8 + 6.63336f) * 3;
+            float count = ((Mathf.Floor(level / Settings.levelsPerWorld) - 1) * 8 + 6.63336f) * 3;
             return Mathf.RoundToInt(count);
         }
     }

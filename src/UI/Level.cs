@@ -104,15 +104,15 @@ namespace UI
                     if (u != (int)UnitTypes.player && DataManager.GetLevel(ObjectKinds.unit, u) > 0)
                         unitPool.Add(u);
                 }
-                // Four random units, or as many as there are, are picked from those the player has
-                // levelled above zero.
-                for (int u = 0; u < 4 && unitPool.Count > 0; u++)
+                // As many random units as can be selected, or as many as there are, are picked from
+                // those the player has levelled above zero.
+                for (int u = 0; u < Settings.selectableAmounts[ObjectKinds.unit] && unitPool.Count > 0; u++)
                 {
                     // Random.Range with int arguments excludes the maximum, so any entry in the
                     // pool can be picked.
                     int unitId = unitPool[Random.Range(0, unitPool.Count)];
                     selectedFinal[ObjectKinds.unit].Add(unitId);
-                    // Removing the pick keeps the four chosen units distinct.
+                    // Removing the pick keeps the chosen units distinct.
                     unitPool.Remove(unitId);
                 }
             }
@@ -146,7 +146,7 @@ namespace UI
             }
             else
             {
-                selectedFinal[ObjectKinds.unit] = SortSelected((List<int>)selectedFinal[ObjectKinds.unit], ObjectKinds.unit);
+                selectedFinal[ObjectKinds.unit] = SortSelected(selectedFinal[ObjectKinds.unit], ObjectKinds.unit);
             }
             if (selectedFinal[ObjectKinds.tower].Count == 0)
             {
@@ -155,7 +155,7 @@ namespace UI
             }
             else
             {
-                selectedFinal[ObjectKinds.tower] = SortSelected((List<int>)selectedFinal[ObjectKinds.tower], ObjectKinds.tower);
+                selectedFinal[ObjectKinds.tower] = SortSelected(selectedFinal[ObjectKinds.tower], ObjectKinds.tower);
             }
             if (selectedFinal[ObjectKinds.skill].Count == 0)
             {
@@ -164,7 +164,7 @@ namespace UI
             }
             else
             {
-                selectedFinal[ObjectKinds.skill] = SortSelected((List<int>)selectedFinal[ObjectKinds.skill], ObjectKinds.skill);
+                selectedFinal[ObjectKinds.skill] = SortSelected(selectedFinal[ObjectKinds.skill], ObjectKinds.skill);
             }
         }
 

@@ -37,7 +37,7 @@ namespace UI
                 selectable = true;
 
                 // Only these boost types show the corner text.
-                if (type == 14 || type == 10 || type == 2)
+                if (type == (int)BoostTypes.enemyHp2 || type == (int)BoostTypes.mine2 || type == (int)BoostTypes.playerDamage2)
                     cornerText.enabled = true;
                 else
                     cornerText.enabled = false;

@@ -45,16 +45,16 @@ namespace UI
 
             if(kind == ObjectKinds.player)
             {
-              // The player category has a single entry, type 0, with unlock level 0.
-              typesAndUnlockLevels.Add(new KeyValuePair<int, int>(0, 0));
+              // The player category has a single entry, the player, with unlock level 0.
+              typesAndUnlockLevels.Add(new KeyValuePair<int, int>((int)UnitTypes.player, 0));
             }
             else
             {
               int[] enums = Helper.GetEnumValuesFromKind(kind);
               foreach(int id in enums)
               {
-                // Unit id 0 never gets a row.
-                if(kind != ObjectKinds.unit || (kind == ObjectKinds.unit && id != 0))
+                // The player never gets a unit row.
+                if(kind != ObjectKinds.unit || (kind == ObjectKinds.unit && id != (int)UnitTypes.player))
                 {
                   if(kind == ObjectKinds.skill)
                   {
