@@ -16,7 +16,7 @@ namespace UI {
         public void Awake() {
             if (instance == null) {
                 instance = this;
-                DontDestroyOnLoad(gameObject.transform.gameObject);
+                DontDestroyOnLoad(gameObject);
             }
             else {
                 Destroy(gameObject);
@@ -42,7 +42,7 @@ namespace UI {
             }
 
             ShowOptions options = new ShowOptions {
-                resultCallback = instance.AdCallbackhandler
+                resultCallback = instance.AdCallbackHandler
             };
 
             // If no ad is ready, nothing is shown and no callback fires, so no reward is given.
@@ -65,7 +65,7 @@ namespace UI {
         }
 
         // Implement a function for acting on ad outcomes.
-        void AdCallbackhandler(ShowResult result) {
+        void AdCallbackHandler(ShowResult result) {
             switch (result) {
                 case ShowResult.Finished:
                     // Only a finished ad grants the reward. Skipped or failed ads give nothing.

@@ -20,9 +20,9 @@ namespace UI
         public Image buttonGlow;
 
         /// <summary>
-        /// Red despite the name; marks a full meter.
+        /// Red; marks a full meter.
         /// </summary>
-        Color fullGoldColor = new Color(0.95686275f, 0, 0);
+        Color fullColor = new Color(0.95686275f, 0, 0);
 
         int level { get; set; }
         float amount { get; set; }
@@ -258,7 +258,7 @@ namespace UI
 
                 if (amount >= Settings.energyLimit[level])
                 {
-                    amountText.color = fullGoldColor;
+                    amountText.color = fullColor;
 
                     full = true;
                 }

@@ -61,7 +61,7 @@ namespace UI {
 			Helper.ScaleCanvas(canvas, canvasScaler);
 			SetButtonActions();
 			SetOrientation();
-			ScaleSpashScreen();
+			ScaleSplashScreen();
 			// Loader can be absent when this scene is started directly, so the fade-in is
 			// optional.
 			if(Loader.instance != null){ // Just in case the scene was just loaded and last scene was not loaded through Loader scene
@@ -79,7 +79,7 @@ namespace UI {
 			}
 		}
 
-		void ScaleSpashScreen(){
+		void ScaleSplashScreen(){
 			if(splashScreen == null){
 				return;
 			}

@@ -161,13 +161,13 @@ namespace UI {
 		/// into endLevels. E.g. 25 gives 2; 80 gives 8, clamped to 7.
 		/// </summary>
 		void SetWorldsUnlocked(){
-			int test = 0;
+			int worldsPassed = 0;
 			foreach(int level in endLevels){
 				if(highestVictoryLevelPlayed >= level){
-					test++;
+					worldsPassed++;
 				}
 			}
-			worldsUnlocked = Mathf.Clamp(test, 0, endLevels.Count - 1);
+			worldsUnlocked = Mathf.Clamp(worldsPassed, 0, endLevels.Count - 1);
 		}
 		void SetLevelButtons(){
 			if(levelButtons == null || levelButtonPrefab == null){

@@ -185,19 +185,19 @@ namespace UI {
 				backButton.onClick.AddListener(Back);
 			}
 			if(endlessWindowButton != null){
-				endlessWindowButton.onClick.AddListener(endlessWindowOpen);
+				endlessWindowButton.onClick.AddListener(EndlessWindowOpen);
 			}
 			if(upgradeWindowButton != null){
-				upgradeWindowButton.onClick.AddListener(upgradeWindowOpen);
+				upgradeWindowButton.onClick.AddListener(UpgradeWindowOpen);
 			}
 			if(shopButton != null){
-				shopButton.onClick.AddListener(shopWindowOpen);
+				shopButton.onClick.AddListener(ShopWindowOpen);
 			}
 			if(starsPopupButton != null){
-				starsPopupButton.onClick.AddListener(starsPopupOpen);
+				starsPopupButton.onClick.AddListener(StarsPopupOpen);
 			}
 			if(diamondPopupButton != null){
-				diamondPopupButton.onClick.AddListener(diamondsPopupOpen);
+				diamondPopupButton.onClick.AddListener(DiamondsPopupOpen);
 			}
 		}
 		void Back(){
@@ -216,7 +216,7 @@ namespace UI {
 			AudioManager.PlayCollection((int)AudioTypes.mapLevelSelect, AudioKinds.general);
 		}
 
-		void endlessWindowOpen(){
+		void EndlessWindowOpen(){
 			if(!InputManager.clickAllowed){
 				return;
 			}
@@ -226,7 +226,7 @@ namespace UI {
 			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
-		void upgradeWindowOpen(){
+		void UpgradeWindowOpen(){
 			if(!InputManager.clickAllowed){
 				return;
 			}
@@ -236,7 +236,7 @@ namespace UI {
 			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
-		void starsPopupOpen(){
+		void StarsPopupOpen(){
 			if(!InputManager.clickAllowed){
 				return;
 			}
@@ -246,7 +246,7 @@ namespace UI {
 			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
 
-		void diamondsPopupOpen(){
+		void DiamondsPopupOpen(){
 			if(!InputManager.clickAllowed){
 				return;
 			}
@@ -255,7 +255,7 @@ namespace UI {
 			}
 			AudioManager.PlayCollection((int)AudioTypes.click, AudioKinds.general);
 		}
-		public void shopWindowOpen(){
+		public void ShopWindowOpen(){
 			if(!InputManager.clickAllowed){
 				return;
 			}

@@ -565,7 +565,7 @@ namespace UI
 
         public static bool IsEnabled()
         {
-            return instance != null && instance.enabled ? true : false;
+            return instance != null && instance.enabled;
         }
     }
 }

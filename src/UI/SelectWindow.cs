@@ -96,13 +96,13 @@ namespace UI
 
                     if (kind == ObjectKinds.skill)
                     {
-                        GameData.SkillData script = GameData.GetSkillData(objectType, 1);
-                        selectableSorted.Add(new KeyValuePair<int, int>(objectType, script.unlockLevel));
+                        GameData.SkillData data = GameData.GetSkillData(objectType, 1);
+                        selectableSorted.Add(new KeyValuePair<int, int>(objectType, data.unlockLevel));
                     }
                     else
                     {
-                        GameData.NpcData script = GameData.GetNpcData(kind, objectType, 1);
-                        selectableSorted.Add(new KeyValuePair<int, int>(objectType, script.unlockLevel));
+                        GameData.NpcData data = GameData.GetNpcData(kind, objectType, 1);
+                        selectableSorted.Add(new KeyValuePair<int, int>(objectType, data.unlockLevel));
                     }
                 }
             }
