@@ -53,6 +53,20 @@ public class SelectTests
     }
 
     [Fact]
+    public void ARestoredPickHasItsToggleOnAndOneClickUnpicksIt() {
+        Play.Boot((ObjectKinds.unit, (int)UnitTypes.swordman));
+        GameManager.PlayLevel(3);
+        Play.UntilSelect();
+        UI.SelectButton swordman = Play.Window(ObjectKinds.unit).selectButtons.Single(b => b.objectType == (int)UnitTypes.swordman);
+        Assert.True(swordman.toggle.isOn);
+
+        Assert.True(Host.Click(swordman.toggle));
+
+        Assert.False(swordman.toggle.isOn);
+        Assert.Empty(UI.SelectMenu.instance.selected[ObjectKinds.unit]);
+    }
+
+    [Fact]
     public void BackFromTheFirstWindowLoadsTheMap() {
         Play.Boot((ObjectKinds.unit, (int)UnitTypes.farmer));
         GameManager.PlayLevel(1);

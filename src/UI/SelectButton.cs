@@ -27,6 +27,11 @@ namespace UI
 
         public bool selectable { get; private set; }
 
+        /// <summary>
+        /// Set while Toggle changes the toggle itself, so the change it raises is no blocked click.
+        /// </summary>
+        private bool toggling;
+
         public void Init(ObjectKinds kind, int type)
         {
             objectKind = kind;
@@ -93,11 +98,12 @@ namespace UI
 
         private void SelectToggle(bool isOn)
         {
-            // Clicks are ignored while input is blocked; the toggle's own isOn has already
-            // changed, so it is set back without notifying.
+            // Clicks are ignored while input is blocked; a click has already changed the toggle's
+            // own isOn, so it is set back without notifying. A change made by Toggle stands.
             if (!InputManager.clickAllowed)
             {
-                toggle.SetIsOnWithoutNotify(!isOn);
+                if (!toggling)
+                    toggle.SetIsOnWithoutNotify(!isOn);
                 return;
             }
 
@@ -107,10 +113,12 @@ namespace UI
 
         /// <summary>
         /// Sets the toggle, frame and menu selection together. Setting isOn here fires
-        /// onValueChanged again, so SelectMenu may hear about the same change twice.
+        /// onValueChanged again, so while clicks are allowed SelectMenu may hear about the same
+        /// change twice; while they are blocked, the toggle keeps the state set here.
         /// </summary>
         public void Toggle(bool isOn)
         {
+            toggling = true;
             if (isOn)
             {
                 if (toggle != null)
@@ -129,6 +137,7 @@ namespace UI
                 if (SelectMenu.instance != null)
                     SelectMenu.instance.UnSelect(objectKind, objectType);
             }
+            toggling = false;
         }
 
         public void SelectedFrame(bool isOn)
